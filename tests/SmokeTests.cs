@@ -1,0 +1,6 @@
+using Xunit;
+public class SmokeTests : GameTest
+{
+    [Fact]
+    public void Launches() { Launch(); Wait(1); }
+}
