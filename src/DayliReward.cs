@@ -25,6 +25,7 @@ public class DayliReward : MonoBehaviour
     private bool isReadyOpenChest;
     void Awake()
     {
+        LoadData();
     }
     void Start()
     {

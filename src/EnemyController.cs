@@ -398,6 +398,10 @@ public class EnemyController : MonoBehaviour
                     {
                         DistancesWeapons.Add(Vector2.Distance(transform.position, gManager.AllWeapons[i].transform.position));
                     }
+                    else
+                    {
+                        DistancesWeapons.Add(float.MaxValue);
+                    }
                 }
 
                 if (DistancesWeapons.Count > 0 && gManager.AllWeapons[DistancesWeapons.IndexOf(DistancesWeapons.Min())].activeInHierarchy)

@@ -192,13 +192,12 @@ public class GameManager : MonoBehaviour
 
         if (GeneralCountPlayers == 1 && !isWinner)
         {
+            isWinner = true;
             StartCoroutine(GameOverCorountine());
             GlobalData.MissionValue[4] = 1;
 
             PlayerPrefs.SetInt("MissionValue" + 4, GlobalData.MissionValue[4]);
             print("Mission 4: " + GlobalData.MissionValue[4]);
-
-            isWinner = true;
         }
     }
     #region BUTTONS

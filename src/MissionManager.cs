@@ -158,6 +158,8 @@ public class MissionManager : MonoBehaviour {
 				for (int i = 0; i < GlobalData.MissionValue.Length; i++) {
 					GlobalData.MissionValue [i] = 0;
 					PlayerPrefs.SetInt ("MissionValue" + i, GlobalData.MissionValue [i]);
+					GlobalData.isCompliteMission [i] = 0;
+					PlayerPrefs.SetInt ("isCompliteMission" + i, GlobalData.isCompliteMission [i]);
 				}
 			}
 

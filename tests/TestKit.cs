@@ -2,6 +2,8 @@
 // A test fails when a script threw while it ran.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -15,9 +17,29 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         PlayerPrefs.DeleteAll();
-        typeof(GlobalData).TypeInitializer.Invoke(null, null);
+        ResetGlobalData();
         Time.timeScale = 1;
         Application.logMessageReceived += OnLog;
+    }
+
+    /// <summary>GlobalData's initializers, run again (TypeInitializer.Invoke does not run them on .NET 10).</summary>
+    static readonly Action RunInitializers = MakeInitializers();
+
+    static Action MakeInitializers()
+    {
+        var cctor = new DynamicMethod("GlobalDataInitializers", null, null, typeof(GlobalData).Module, true);
+        var il = cctor.GetILGenerator();
+        il.Emit(OpCodes.Call, typeof(GlobalData).TypeInitializer);
+        il.Emit(OpCodes.Ret);
+        return (Action)cctor.CreateDelegate(typeof(Action));
+    }
+
+    /// <summary>GlobalData as at launch: every field cleared (not all have initializers), then initialized.</summary>
+    protected static void ResetGlobalData()
+    {
+        foreach (var field in typeof(GlobalData).GetFields(BindingFlags.Public | BindingFlags.Static))
+            field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+        RunInitializers();
     }
 
     void OnLog(string text, string stack, LogType type)

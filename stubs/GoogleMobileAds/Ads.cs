@@ -1,6 +1,6 @@
 // Stand-in for the Google Mobile Ads SDK (GoogleMobileAds.Api): the types that src/GoogleMobileAds and
 // the ad code use. No network: LoadAd marks an ad loaded, a rewarded video's Show raises OnAdRewarded
-// then OnAdClosed, a banner keeps whether it is shown; each call writes a Debug.Log line.
+// then OnAdClosed at the end of the frame, as the video ends after the call, a banner keeps whether it is shown; each call writes a Debug.Log line.
 using System;
 using UnityEngine;
 
@@ -60,8 +60,11 @@ namespace GoogleMobileAds.Api
             if (!loaded) return;
             loaded = false;
             Debug.Log("Ads: rewarded video shown");
-            OnAdRewarded?.Invoke(this, new Reward { Type = "reward", Amount = 1 });
-            OnAdClosed?.Invoke(this, EventArgs.Empty);
+            Engine.callbacks.Add(() =>
+            {
+                OnAdRewarded?.Invoke(this, new Reward { Type = "reward", Amount = 1 });
+                OnAdClosed?.Invoke(this, EventArgs.Empty);
+            });
         }
     }
 

@@ -1,6 +1,7 @@
 // Stand-in for Unity's 2D physics (UnityEngine): Rigidbody2D with gravity, forces and landing on
 // static solid colliders; box and capsule colliders as boxes scaled with the transform;
-// Physics2D.OverlapCircle; trigger enter/stay/exit messages. No rotation, friction or bouncing.
+// Physics2D.OverlapCircle; trigger enter/stay/exit messages; the default material's friction (0.4)
+// on a body resting on the ground. No rotation or bouncing.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -93,7 +94,7 @@ namespace UnityEngine
                     rb.velocity += new Vector2(0, Gravity * rb.gravityScale) * dt + rb.force / rb.mass * dt;
                 rb.force = Vector2.zero;
                 Vector2 delta = rb.velocity * dt;
-                if (rb.bodyType == RigidbodyType2D.Dynamic && delta.y < 0) delta.y = Land(rb, delta.y, colliders, bodies);
+                if (rb.bodyType == RigidbodyType2D.Dynamic && delta.y < 0) delta.y = Land(rb, delta.y, colliders, bodies, dt);
                 rb.transform.position += (Vector3)delta;
             }
 
@@ -112,9 +113,10 @@ namespace UnityEngine
             touching = now;
         }
 
-        /// <summary>A body moving down stops on top of a solid collider of a static object.</summary>
-        static float Land(Rigidbody2D rb, float dy, List<Collider2D> colliders, List<Rigidbody2D> bodies)
+        /// <summary>A body moving down stops on top of a solid collider of a static object; friction slows it there.</summary>
+        static float Land(Rigidbody2D rb, float dy, List<Collider2D> colliders, List<Rigidbody2D> bodies, float dt)
         {
+            bool landed = false;
             foreach (var own in rb.gameObject.components.OfType<Collider2D>().Where(c => c.Live))
             {
                 var b = own.Box();
@@ -127,9 +129,12 @@ namespace UnityEngine
                     {
                         dy = top.max.y - b.min.y;
                         rb.velocity.y = 0;
+                        landed = true;
                     }
                 }
             }
+            if (landed)
+                rb.velocity.x = Math.Sign(rb.velocity.x) * Math.Max(0, Math.Abs(rb.velocity.x) + 0.4f * Gravity * rb.gravityScale * dt);
             return dy;
         }
 
