@@ -16,7 +16,7 @@ public static class Program
         Start();
         string line;
         while ((line = Console.ReadLine()) != null)
-            if (line.Trim() != "") Console.WriteLine(Run(line.Trim()));
+            if (line.Trim() != "" && Run(line.Trim()) is string answer && answer != "") Console.Write(answer.EndsWith("\n") ? answer : answer + "\n");
     }
 
     /// <summary>Registers both scenes and opens "Main", as the player does at launch.</summary>
