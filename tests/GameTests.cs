@@ -427,36 +427,28 @@ public class GameTests : GameTest
     [Fact]
     public void G12_BannerAndInterstitialFollowTheRoundUnlessNoAdsWasBought()
     {
-        var log = new List<string>();
-        Application.LogCallback onLog = (text, stack, type) => log.Add(text);
-        Application.logMessageReceived += onLog;
-        try
-        {
-            StartRound();
-            Assert.Contains("Ads: banner loaded and shown", log);
-            Run("MapManager.OpenMap");
-            Assert.Equal("Ads: banner hidden", log.Last(l => l.StartsWith("Ads:")));
-            Run("MapManager.CloseMap");
-            Assert.Equal("Ads: banner shown", log.Last(l => l.StartsWith("Ads:")));
-            Pc.Damage(1000, 1, PlayerPos);
-            Wait(0.6f);
-            Assert.Contains("Ads: interstitial shown", log);
+        StartRound();
+        Assert.Contains("Ads: banner loaded and shown", log);
+        Run("MapManager.OpenMap");
+        Assert.Equal("Ads: banner hidden", log.Last(l => l.StartsWith("Ads:")));
+        Run("MapManager.CloseMap");
+        Assert.Equal("Ads: banner shown", log.Last(l => l.StartsWith("Ads:")));
+        Pc.Damage(1000, 1, PlayerPos);
+        Wait(0.6f);
+        Assert.Contains("Ads: interstitial shown", log);
 
-            StartRound();
-            var noAds = new UnityEngine.Purchasing.Product { definition = new UnityEngine.Purchasing.ProductDefinition { id = "no_ads" } };
-            Find<CompleteProject.Purchaser>().ProcessPurchase(new UnityEngine.Purchasing.PurchaseEventArgs(noAds));
-            Assert.Equal(1, GlobalData.NoADSPurchaser);
-            Assert.Contains("Ads: banner removed", log);
-            Assert.Contains("Ads: interstitial removed", log);
+        StartRound();
+        Find<CompleteProject.Purchaser>().ProcessPurchase(new UnityEngine.Purchasing.PurchaseEventArgs(StoreProduct("no_ads")));
+        Assert.Equal(1, GlobalData.NoADSPurchaser);
+        Assert.Contains("Ads: banner removed", log);
+        Assert.Contains("Ads: interstitial removed", log);
 
-            log.Clear();
-            StartRound();
-            Pc.Damage(1000, 1, PlayerPos);
-            Wait(0.6f);
-            Assert.True(Obj("GameOverWindow").activeSelf);
-            Assert.DoesNotContain(log, l => l.StartsWith("Ads: banner") || l.StartsWith("Ads: interstitial"));
-        }
-        finally { Application.logMessageReceived -= onLog; }
+        log.Clear();
+        StartRound();
+        Pc.Damage(1000, 1, PlayerPos);
+        Wait(0.6f);
+        Assert.True(Obj("GameOverWindow").activeSelf);
+        Assert.DoesNotContain(log, l => l.StartsWith("Ads: banner") || l.StartsWith("Ads: interstitial"));
     }
 
     [Fact]

@@ -79,18 +79,6 @@ public class MainTests : GameTest
     static string CaseState(int slot) => Case(slot).GetChild(5).GetChild(1).GetComponent<Text>().text;
 
     /// <summary>The lines the game logs while the action runs.</summary>
-    static List<string> Logged(Action action)
-    {
-        var lines = new List<string>();
-        Application.LogCallback log = (text, stack, type) => lines.Add(text);
-        Application.logMessageReceived += log;
-        try { action(); }
-        finally { Application.logMessageReceived -= log; }
-        return lines;
-    }
-
-    static Product StoreProduct(string id) => new Product { definition = new ProductDefinition { id = id } };
-
     // ---- M1-M14 ----
 
     [Fact]
@@ -436,12 +424,9 @@ public class MainTests : GameTest
     public void M12_StoreAnswersUnpaid()
     {
         Named();
-        var log = Logged(() =>
-        {
-            Run("Purchaser.BuyConsumable 4pack");
-            Run("Purchaser.BuyNonConsumable main_");
-            Run("Purchaser.RestorePurchases");
-        });
+        Run("Purchaser.BuyConsumable 4pack");
+        Run("Purchaser.BuyNonConsumable main_");
+        Run("Purchaser.RestorePurchases");
         Assert.Contains("OnPurchaseFailed: FAIL. Product: '4pack', PurchaseFailureReason: PurchasingUnavailable", log);
         Assert.Contains("OnPurchaseFailed: FAIL. Product: 'no_ads', PurchaseFailureReason: PurchasingUnavailable", log);
         Assert.DoesNotContain(log, line => line.StartsWith("ProcessPurchase"));

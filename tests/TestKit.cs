@@ -14,6 +14,9 @@ public abstract class GameTest : IDisposable
 {
     readonly List<string> exceptions = new List<string>();
 
+    /// <summary>Every line the game logged during the test.</summary>
+    protected readonly List<string> log = new List<string>();
+
     protected GameTest()
     {
         PlayerPrefs.DeleteAll();
@@ -44,6 +47,7 @@ public abstract class GameTest : IDisposable
 
     void OnLog(string text, string stack, LogType type)
     {
+        log.Add(text);
         if (type == LogType.Exception) exceptions.Add(text + "\n" + stack);
     }
 
@@ -64,4 +68,8 @@ public abstract class GameTest : IDisposable
     protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
     protected static GameObject Obj(string name) => Program.FindObject(name);
+
+    /// <summary>A product of the store, for a paid answer that only a test can make.</summary>
+    protected static UnityEngine.Purchasing.Product StoreProduct(string id) =>
+        new UnityEngine.Purchasing.Product { definition = new UnityEngine.Purchasing.ProductDefinition { id = id } };
 }
