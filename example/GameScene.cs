@@ -33,7 +33,7 @@ static class GameScene
         cam.tag = "MainCamera";
         SceneKit.Animator(cam);
         var mapManager = BuildMap(cam.transform, out var pathManager);
-        var arrows = new[] { "ArrowLeft", "ArrowRight", "ArrowTarget" }.Select(n => Inactive(SceneKit.Ui(n, cam.transform))).ToArray();
+        var arrows = new[] { "ArrowLeft", "ArrowRight", "ArrowTarget" }.Select(n => SceneKit.Window(n, cam.transform)).ToArray();
 
         var hud = BuildHud(prefabs);
 
@@ -219,7 +219,7 @@ static class GameScene
         var info = SceneKit.Ui("Info", canvas.transform);
         c.name = SceneKit.Text("Name", info.transform);
         c.flag = SceneKit.Image("Flag", info.transform);
-        c.reloadPanel = Inactive(SceneKit.Ui("Reload", canvas.transform));
+        c.reloadPanel = SceneKit.Window("Reload", canvas.transform);
         var circle = SceneKit.Image("Circle", c.reloadPanel.transform);
         SceneKit.Text("Time", SceneKit.Ui("Center", circle.transform).transform, "0");
 
@@ -471,9 +471,9 @@ static class GameScene
         var imagePlayer = SceneKit.Image("ImagePlayer", map.transform);
         var imageTarget = SceneKit.Image("ImageTarget", map.transform);
         imageTarget.gameObject.SetActive(false);
-        var line = Inactive(SceneKit.Ui("Line", map.transform, typeof(LineRenderer))).GetComponent<LineRenderer>();
+        var line = SceneKit.Window("Line", map.transform, typeof(LineRenderer)).GetComponent<LineRenderer>();
         var dotsPath = SceneKit.Ui("DotsPath", map.transform);
-        var target = Inactive(SceneKit.Ui("Target", map.transform));
+        var target = SceneKit.Window("Target", map.transform);
 
         mapManager.Map = map.transform;
         mapManager.playerPoint = playerPoint.transform;
@@ -515,13 +515,13 @@ static class GameScene
         Joystick("AttackJoystick", h.inputPlayer.transform, new Vector2(1620, 250), true);
 
         h.buttons = SceneKit.Ui("Buttons", hud.transform);
-        h.dragButton = Inactive(SceneKit.Ui("EquipButton", h.buttons.transform));
-        h.healthButton = Inactive(SceneKit.Ui("HealthButton", h.buttons.transform));
+        h.dragButton = SceneKit.Window("EquipButton", h.buttons.transform);
+        h.healthButton = SceneKit.Window("HealthButton", h.buttons.transform);
         h.kitCountText = SceneKit.Text("Kits", h.healthButton.transform);
-        h.changeWeapon = new[] { SceneKit.Ui("ChangeWeapon1", h.buttons.transform), Inactive(SceneKit.Ui("ChangeWeapon2", h.buttons.transform)) };
+        h.changeWeapon = new[] { SceneKit.Ui("ChangeWeapon1", h.buttons.transform), SceneKit.Window("ChangeWeapon2", h.buttons.transform) };
         var travel = SceneKit.Ui("TravelButtons", h.buttons.transform);
-        h.travelButton = Inactive(SceneKit.Ui("TravelButton", travel.transform));
-        h.travelHouseButton = Inactive(SceneKit.Ui("TravelHouseButton", travel.transform));
+        h.travelButton = SceneKit.Window("TravelButton", travel.transform);
+        h.travelHouseButton = SceneKit.Window("TravelHouseButton", travel.transform);
 
         var info = SceneKit.Ui("PlayerInfo", hud.transform);
         h.flag = SceneKit.Image("Flag", info.transform);
