@@ -27,7 +27,7 @@ static class MainScene
         var chests = Enumerable.Range(0, 5).Select(i => Sprite("chest" + i)).ToArray();
 
         // The main window.
-        var mainWindow = Window("MainWindow", canvas, typeof(Animator));
+        var mainWindow = Window("MainWindow", canvas, typeof(Animator), typeof(StartMainWindow));
         var mw = mainWindow.transform;
         main.MainWindow = days.MainWindow = mainWindow;
         main.MainAnim = mainWindow.GetComponent<Animator>();
@@ -46,8 +46,8 @@ static class MainScene
         days.RewardAnim = timedChest.GetComponent<Animator>();
         days.TimeText = Text("TimeText", timedChest.transform);
 
-        // The name-and-flag window (also the character editor), with the level-up reward.
-        var startMain = Window("StartMainWindow", canvas, typeof(StartMainWindow));
+        // The name-and-flag window (also the character editor).
+        var startMain = Window("StartMainWindow", canvas);
         main.StartMainWindow = startMain;
         main.NameInput = Ui("NameInput", startMain.transform, typeof(UIInput)).GetComponent<UIInput>();
         main.FlagSelected = Image("FlagSelected", startMain.transform, flags[0]);
@@ -56,12 +56,13 @@ static class MainScene
         main.AllAvatars = avatars;
         main.AllFalgSprite = flags;
 
+        // The level-up reward, which the main window shows when it first opens.
         var levelReward = Window("LevelRewardWindow", canvas, typeof(Animator));
         var levelPanel = Ui("Reward", Ui("Panel", levelReward.transform).transform).transform;
         Ui("Coin", levelPanel);
         Ui("Title", levelPanel);
         Text("Level", levelPanel);
-        var startMainWindow = startMain.GetComponent<StartMainWindow>();
+        var startMainWindow = mainWindow.GetComponent<StartMainWindow>();
         startMainWindow.LevelRewardWindow = levelReward;
         startMainWindow.ParticleCoin = Obj("ParticleCoin", canvas, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
 
@@ -76,7 +77,9 @@ static class MainScene
         {
             var frame = Image("Avatar" + i, sa);
             Image("Picture", frame.transform, sprite);
-            Ui("Lock", frame.transform);
+            // Only the avatars with a price (3-6) show a lock; the free ones keep theirs closed,
+            // as Main.SelectAvatar hides child 1 on every avatar it opens.
+            if (i > 2) Ui("Lock", frame.transform); else Window("Lock", frame.transform);
             return frame;
         }).ToArray();
 

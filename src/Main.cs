@@ -98,6 +98,7 @@ public class Main : MonoBehaviour
     {
       NameInput.text = GlobalData.Nickname;
       FlagSelected.sprite = AllFalgSprite.Find(x => x.name == GlobalData.nameFlag);
+      numberFlag = GlobalData.nameFlag;
     }
 
     for (int i = 0; i < NoADSButtons.Length; i++)

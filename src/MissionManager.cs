@@ -161,12 +161,20 @@ public class MissionManager : MonoBehaviour {
 					GlobalData.isCompliteMission [i] = 0;
 					PlayerPrefs.SetInt ("isCompliteMission" + i, GlobalData.isCompliteMission [i]);
 				}
+				for (int i = 0; i < 3; i++) {
+					GlobalData.isOpenedChest [i] = 0;
+					PlayerPrefs.SetInt ("isOpenedChest" + i, GlobalData.isOpenedChest [i]);
+				}
 			}
 
 			if (checkWeek < -6) {
 				AddNewWeek ();
 				GlobalData.CountWeekStars = 0;
 				PlayerPrefs.SetInt ("CountWeekStars", GlobalData.CountWeekStars);
+				for (int i = 3; i < 5; i++) {
+					GlobalData.isOpenedChest [i] = 0;
+					PlayerPrefs.SetInt ("isOpenedChest" + i, GlobalData.isOpenedChest [i]);
+				}
 			}
 		}
 
@@ -221,7 +229,7 @@ public class MissionManager : MonoBehaviour {
 			newCase.transform.GetChild (2).GetComponent <Text> ().text = descriptionMission [GlobalData.SelectedActiveMission [i]];
 			newCase.transform.GetChild (3).GetComponent <Text> ().text = starMission [GlobalData.SelectedActiveMission [i]].ToString ();
 			newCase.transform.GetChild (4).GetChild (0).GetComponent <Text> ().text = coinMission [GlobalData.SelectedActiveMission [i]].ToString ();
-			newCase.transform.GetChild (4).GetChild (2).GetComponent <Text> ().text = (expMission [GlobalData.SelectedActiveMission [i]] * 100).ToString ();
+			newCase.transform.GetChild (4).GetChild (2).GetComponent <Text> ().text = (expMission [GlobalData.SelectedActiveMission [i]] * 100).ToString ("0");
 
 			CaseMission.transform.SetAsLastSibling ();
 		}
@@ -261,7 +269,7 @@ public class MissionManager : MonoBehaviour {
 				newCase.transform.GetChild (2).GetComponent <Text> ().text = descriptionMission [GlobalData.SelectedActiveMission [i]];
 				newCase.transform.GetChild (3).GetComponent <Text> ().text = starMission [GlobalData.SelectedActiveMission [i]].ToString ();
 				newCase.transform.GetChild (4).GetChild (0).GetComponent <Text> ().text = coinMission [GlobalData.SelectedActiveMission [i]].ToString ();
-				newCase.transform.GetChild (4).GetChild (2).GetComponent <Text> ().text = (expMission [GlobalData.SelectedActiveMission [i]] * 100).ToString ();
+				newCase.transform.GetChild (4).GetChild (2).GetComponent <Text> ().text = (expMission [GlobalData.SelectedActiveMission [i]] * 100).ToString ("0");
 
 				CaseMission.transform.SetAsLastSibling ();
 			} else {
@@ -272,7 +280,7 @@ public class MissionManager : MonoBehaviour {
 				newCase.transform.GetChild (2).GetComponent <Text> ().text = descriptionMission [GlobalData.SelectedActiveMission [i]];
 				newCase.transform.GetChild (3).GetComponent <Text> ().text = starMission [GlobalData.SelectedActiveMission [i]].ToString ();
 				newCase.transform.GetChild (4).GetChild (0).GetComponent <Text> ().text = coinMission [GlobalData.SelectedActiveMission [i]].ToString ();
-				newCase.transform.GetChild (4).GetChild (2).GetComponent <Text> ().text = (expMission [GlobalData.SelectedActiveMission [i]] * 100).ToString ();
+				newCase.transform.GetChild (4).GetChild (2).GetComponent <Text> ().text = (expMission [GlobalData.SelectedActiveMission [i]] * 100).ToString ("0");
 
 				CaseMission.transform.SetAsLastSibling ();
 				newCase.transform.GetChild (6).gameObject.SetActive (false);

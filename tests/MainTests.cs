@@ -50,15 +50,20 @@ public class MainTests : GameTest
     /// <summary>Today's missions as MissionManager saves them, with the progress rounds have saved.</summary>
     static void SaveMissions(int[] selected, params (int mission, int value)[] progress)
     {
-        foreach (var key in new[] { "", "Week" })
-        {
-            PlayerPrefs.SetInt("YearMission" + key, DateTime.Today.Year);
-            PlayerPrefs.SetInt("MouthMission" + key, DateTime.Today.Month);
-            PlayerPrefs.SetInt("DayMission" + key, DateTime.Today.Day);
-        }
+        SaveMissionDate("", 0);
+        SaveMissionDate("Week", 0);
         PlayerPrefs.SetInt("isGetMission", 1);
         for (int i = 0; i < selected.Length; i++) PlayerPrefs.SetInt("SelectedActiveMission" + i, selected[i]);
         foreach (var (mission, value) in progress) PlayerPrefs.SetInt("MissionValue" + mission, value);
+    }
+
+    /// <summary>The day the missions (key "") or the week's stars (key "Week") began, as saved.</summary>
+    static void SaveMissionDate(string key, int daysAgo)
+    {
+        var began = DateTime.Today.AddDays(-daysAgo);
+        PlayerPrefs.SetInt("YearMission" + key, began.Year);
+        PlayerPrefs.SetInt("MouthMission" + key, began.Month);
+        PlayerPrefs.SetInt("DayMission" + key, began.Day);
     }
 
     /// <summary>A chest timer that ran out at midnight, as a session before has saved it.</summary>
@@ -189,6 +194,7 @@ public class MainTests : GameTest
         Wait(0.6f);
         Assert.True(Active("SelectAvatarWindow"));
         Assert.Equal("300", TextOf("CoinSelectAvatars"));
+        Assert.False(Obj("Avatar0").transform.GetChild(1).gameObject.activeSelf); // a free avatar has no lock
         Run("Main.SelectAvatar 3");
         Assert.Equal(1, GlobalData.isOpenedAvatars[3]);
         Assert.Equal(50, GlobalData.Coin);
@@ -234,6 +240,20 @@ public class MainTests : GameTest
             Assert.False(Active(window), window);
             Assert.True(Active("MainWindow"), window);
         }
+
+        // On a later launch a new name in the editor keeps the saved flag.
+        PlayerPrefs.SetString("NumberFlag", "fr");
+        Relaunch();
+        Run("Main.OpenEditorCharaters main_");
+        Wait(0.6f);
+        Run("type NameInput Olga");
+        Run("Main.StartMain");
+        Wait(1.1f);
+        Assert.Equal("fr", PlayerPrefs.GetString("NumberFlag"));
+        Run("Main.OpenSetting true");
+        Wait(0.6f);
+        Assert.Equal("Olga", TextOf("NickNameSetting"));
+        Assert.Equal("fr", SpriteOf("FlagImageSetting"));
     }
 
     [Fact]
@@ -311,6 +331,7 @@ public class MainTests : GameTest
         Assert.Equal("start the game", Case(0).GetChild(1).GetComponent<Text>().text);
         Assert.Equal("get", CaseState(0));
         Assert.True(Case(0).GetChild(5).GetComponent<Button>().interactable);
+        Assert.Equal("30", Case(0).GetChild(4).GetChild(2).GetComponent<Text>().text); // experience in hundredths
         Assert.Equal("2/5", CaseState(1));
         Assert.Equal(0.4f, Case(1).GetChild(5).GetChild(0).GetComponent<Image>().fillAmount, 3);
         Assert.False(Case(1).GetChild(5).GetComponent<Button>().interactable);
@@ -441,9 +462,7 @@ public class MainTests : GameTest
         SaveReturningPlayer();
         PlayerPrefs.SetInt("LevelPlayer", 6);
         PlayerPrefs.SetInt("isReadyShowLevelUp", 1);
-        Relaunch();
-        Run("Main.OpenEditorCharaters main_");
-        Wait(0.6f);
+        Relaunch(); // the main window shows it as it opens
         Assert.True(Active("LevelRewardWindow"));
         Assert.Equal("6", TextOf("Level"));
         Run("StartMainWindow.GetRewardWindow");
@@ -552,7 +571,7 @@ public class MainTests : GameTest
     }
 
     [Fact]
-    public void MissionStars_ChestsAt30_60_100DailyAnd700_1400Weekly_OnceEach()
+    public void MissionStars_ChestsAt30_60_100DailyAnd700_1400Weekly_OnceADayAndWeek()
     {
         SaveReturningPlayer();
         SaveMissions(new[] { 6, 4, 7, 0, 3 }, (6, 1), (4, 1), (7, 1), (0, 5), (3, 5));
@@ -583,6 +602,21 @@ public class MainTests : GameTest
         Assert.Equal("1440", TextOf("WeekStars"));
         Assert.Equal(100, PlayerPrefs.GetInt("CountDayliStars"));
         Assert.Equal(1, PlayerPrefs.GetInt("isOpenedChest2"));
+
+        // A new day and a new week: the chests come again.
+        SaveMissionDate("", 1);
+        SaveMissionDate("Week", 7);
+        Relaunch();
+        Assert.Equal(new[] { 0, 0, 0, 0, 0 }, GlobalData.isOpenedChest);
+        SaveMissions(new[] { 6, 4, 7, 0, 3 }, (6, 1), (4, 1));
+        PlayerPrefs.SetInt("CountWeekStars", 690);
+        Relaunch();
+        Run("Main.OpenMission true");
+        Wait(0.6f);
+        Run("MissionManager.GetGift 0");
+        Run("MissionManager.GetGift 1"); // 40 and 730 stars
+        Assert.Equal(new[] { 1, 0, 0, 1, 0 }, GlobalData.isOpenedChest);
+        Assert.Equal(1, PlayerPrefs.GetInt("isOpenedChest3"));
     }
 
     [Fact]
@@ -615,10 +649,7 @@ public class MainTests : GameTest
         Assert.False(Case(1).GetChild(6).gameObject.activeSelf);
         Assert.Equal(6, Case(0).parent.childCount); // five cases and the template
 
-        var yesterday = DateTime.Today.AddDays(-1);
-        PlayerPrefs.SetInt("YearMission", yesterday.Year);
-        PlayerPrefs.SetInt("MouthMission", yesterday.Month);
-        PlayerPrefs.SetInt("DayMission", yesterday.Day);
+        SaveMissionDate("", 1);
         Relaunch();
         Assert.DoesNotContain(GlobalData.SelectedActiveMission[0], chosen);
         Assert.Equal(5, GlobalData.SelectedActiveMission.Distinct().Count());
