@@ -129,6 +129,15 @@ static class GameScene
         gm.RewardCoin = hud.overCoins;
         gm.VideoRewardedButton = hud.videoButton;
 
+        // The buttons the scripts show and hide, for the host's taps.
+        SceneKit.Buttons.Clear();
+        SceneKit.Button("PlayerController.EquipObjButton", hud.dragButton);
+        SceneKit.Button("PlayerController.HealthButton", hud.healthButton);
+        SceneKit.Button("PlayerController.ChangeWeapon", v => new[] { hud.changeWeapon.ElementAtOrDefault((int)v[0]) });
+        SceneKit.Button("GameManager.TravelButtonDown", hud.travelButton);
+        SceneKit.Button("GameManager.TravelHouseButtonDown", hud.travelHouseButton);
+        SceneKit.Button("GameManager.Buttons", v => (string)v[0] == "Reward" ? new[] { hud.videoButton } : null);
+
         mapManager.Player = p.root.transform;
         mapManager.GrayPanel = hud.grayPanel;
         mapManager.Compas = hud.compas;

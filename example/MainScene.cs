@@ -14,6 +14,8 @@ static class MainScene
 
     public static void Build()
     {
+        Buttons.Clear();
+
         // The managers, each on an object that stays active so its coroutines keep running.
         var main = Obj("Main", null, typeof(Main)).GetComponent<Main>();
         var days = Obj("DayliReward", null, typeof(DayliReward)).GetComponent<DayliReward>();
@@ -64,6 +66,7 @@ static class MainScene
         Text("Level", levelPanel);
         var startMainWindow = mainWindow.GetComponent<StartMainWindow>();
         startMainWindow.LevelRewardWindow = levelReward;
+        Button("StartMainWindow.GetRewardWindow", levelReward);
         startMainWindow.ParticleCoin = Obj("ParticleCoin", canvas, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
 
         // Flags and avatars.
@@ -113,6 +116,7 @@ static class MainScene
         shop.Coin = Text("CoinShop", sw);
         shop.Gems = Text("GemsShop", sw);
         main.NoADSButtons = new[] { noAdsMain, Ui("NoADSButtonShop", shop.ShopWindow[2].transform, typeof(UIButton)) };
+        Button("Purchaser.BuyNonConsumable", main.NoADSButtons);
 
         main.LeaderboardWindow = Window("LeaderboardWindow", canvas);
 
@@ -139,6 +143,7 @@ static class MainScene
         Text("State", getButton.transform);
         Window("Complete", template);
         missions.CaseMission = template.gameObject;
+        Button("MissionManager.GetGift", v => new[] { (v[0] as GameObject)?.transform.GetChild(5).gameObject });
 
         // Reward chests: the list of chests, the flying chest and the panel where a chest opens.
         main.RewardWindow = Window("RewardWindow", canvas, typeof(Case_Manager));
@@ -176,6 +181,10 @@ static class MainScene
         cases.ChestObj = missions.ChestObj = flyingChest;
         cases.OpenedChestPanel = missions.ChestOpenPanel = panel;
         cases.PlaceManager = missions.PlaceManager = place;
+        Button("Case_Manager.SelectedChest", v => new[] { cases.AllChest.ElementAtOrDefault((int)v[0]) });
+        Button("PlaceOfChestManager.OpenChest", place.ChestPanel);
+        Button("PlaceOfChestManager.OpenCard", v => new[] { place.Cards.ElementAtOrDefault((int)v[0]) });
+        Button("PlaceOfChestManager.BackButton", place.BackButtonObj);
 
         // Loading a round.
         var loading = Window("LoadingWindow", canvas, typeof(Animator));
@@ -187,17 +196,19 @@ static class MainScene
         // The daily reward: 7 day cells; the timed chest's video offer and reward.
         days.RewardWindow = Window("DayRewardWindow", canvas, typeof(Animator));
         var dayCells = Ui("Days", days.RewardWindow.transform).transform;
-        for (int i = 0; i < 7; i++)
+        var take = Enumerable.Range(0, 7).Select(i =>
         {
             var cell = Image("Day" + i, dayCells).transform;
             Ui("Title", cell);
             Ui("Icon", cell);
             Ui("Amount", cell);
             Window("Glow", cell);
-            Window("Take", cell);
-        }
+            return Window("Take", cell);
+        }).ToArray();
+        Button("DayliReward.GetReward", take);
         days.RewardedVideoWindow = Window("RewardedVideoWindow", canvas, typeof(Animator));
         days.RewardedWindow = Window("RewardedWindow", canvas, typeof(Animator));
+        Button("DayliReward.GetRewarded", days.RewardedWindow);
         days.Particles = Enumerable.Range(0, 2).Select(i => Obj("RewardParticle" + i, canvas, typeof(ParticleSystem)).GetComponent<ParticleSystem>()).ToArray();
 
         // The logo, then the check-internet window, over everything; the black fade panel.

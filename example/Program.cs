@@ -1,6 +1,7 @@
 // The host: plays the Unity player's part. It registers the scene builders, loads "Main", then turns
 // each line of standard input into frames, taps, touches and keys (see README.md).
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -71,7 +72,10 @@ public static class Program
         return "unknown command or object: " + line;
     }
 
-    /// <summary>A tap on a button bound to Type.Method: calls it on the first active component of that type.</summary>
+    /// <summary>
+    /// A tap on a button bound to Type.Method: calls it on the first active component of that type, while
+    /// the button recorded for it, if any, is active and interactable.
+    /// </summary>
     static string Tap(Type type, string name, string[] args)
     {
         var component = Engine.components.FirstOrDefault(c => type.IsInstanceOfType(c) && c.gameObject.activeInHierarchy);
@@ -87,6 +91,9 @@ public static class Program
                 ? string.Join(" ", args.Skip(i)) : args[i];
             values[i] = Parse(arg, parameters[i].ParameterType);
         }
+        if (SceneKit.Buttons.TryGetValue(type.Name + "." + name, out var buttons) && buttons(values) is IEnumerable<GameObject> shown
+            && !shown.Any(b => b != null && b.activeInHierarchy && (b.GetComponent<Button>() is not Button button || button.interactable)))
+            return "the button for " + type.Name + "." + name + " can't be pressed now";
         try { method.Invoke(component, values); }
         catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
         return "";

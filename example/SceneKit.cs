@@ -1,11 +1,23 @@
 // The host's helpers for building the scenes in code, the way the editor lays objects out.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
 static class SceneKit
 {
+    /// <summary>
+    /// The buttons a player presses for a handler ("Type.Method"), from the tap's arguments (null: none
+    /// recorded for them), where the scripts show, hide or disable those buttons. Each scene records its own.
+    /// </summary>
+    public static readonly Dictionary<string, Func<object[], IEnumerable<GameObject>>> Buttons =
+        new Dictionary<string, Func<object[], IEnumerable<GameObject>>>();
+
+    public static void Button(string handler, params GameObject[] buttons) => Buttons[handler] = _ => buttons;
+
+    public static void Button(string handler, Func<object[], IEnumerable<GameObject>> buttons) => Buttons[handler] = buttons;
+
     /// <summary>An object with these components under parent, at its local origin.</summary>
     public static GameObject Obj(string name, Transform parent = null, params Type[] components)
     {

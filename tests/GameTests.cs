@@ -205,9 +205,13 @@ public class GameTests : GameTest
     public void G5_AKitHealsTo100After5_5SecondsUnlessThePlayerMoves()
     {
         StartRound("Kit");
+        Pc.Health = 40;
+        // No kit yet: the heal button is hidden, and a tap on it does nothing.
+        Assert.Equal("the button for PlayerController.HealthButton can't be pressed now", Program.Run("PlayerController.HealthButton"));
+        Wait(0.1f);
+        Assert.False(Obj("HealPanel").activeSelf);
         WalkTo(GameScene.LootX[3]);
         Assert.Equal("2", Text("Kits"));
-        Pc.Health = 40;
         Wait(1);
         Run("PlayerController.HealthButton");
         Wait(1);
@@ -224,7 +228,7 @@ public class GameTests : GameTest
         Wait(0.6f);
         Assert.Equal(100, Pc.Health);
         Assert.Equal("1", Text("Kits"));
-        Assert.Equal(2, GlobalData.MissionValue[3]);
+        Assert.Equal(2, GlobalData.MissionValue[3]); // the two taps on the shown button
     }
 
     [Fact]
@@ -671,7 +675,7 @@ public class GameTests : GameTest
         Assert.Equal(coins + 2 * reward, GlobalData.Coin);
         Assert.Equal((2 * reward).ToString(), Text("RewardCoin"));
         Assert.False(Obj("VideoRewardedButton").activeSelf);
-        Run("GameManager.Buttons Reward");
+        Assert.Equal("the button for GameManager.Buttons can't be pressed now", Program.Run("GameManager.Buttons Reward"));
         Wait(0.1f);
         Assert.Equal(coins + 2 * reward, GlobalData.Coin);
         Assert.Equal(coins + 2 * reward, PlayerPrefs.GetInt("Coin"));

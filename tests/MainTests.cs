@@ -336,6 +336,7 @@ public class MainTests : GameTest
         Assert.Equal(0.4f, Case(1).GetChild(5).GetChild(0).GetComponent<Image>().fillAmount, 3);
         Assert.False(Case(1).GetChild(5).GetComponent<Button>().interactable);
 
+        Assert.Equal("the button for MissionManager.GetGift can't be pressed now", Program.Run("MissionManager.GetGift 1")); // not done
         Run("MissionManager.GetGift 0");
         Assert.Equal(10, GlobalData.Coin);
         Assert.Equal(0.3f, GlobalData.ExpPlayer, 3);
@@ -677,6 +678,8 @@ public class MainTests : GameTest
         {
             Run("Case_Manager.SelectedChest " + tier);
             Wait(0.1f);
+            Run("PlaceOfChestManager.OpenChest");
+            Wait(1.8f);
             for (int card = 0; card < 3; card++)
             {
                 int coin = GlobalData.Coin, gem = GlobalData.Diamond;
