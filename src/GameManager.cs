@@ -366,6 +366,8 @@ public class GameManager : MonoBehaviour
 
             RewardCoin.text = rewardedCoin.ToString();
 
+            isPlayerDead = true;
+
             yield return new WaitForSeconds(.5f);
 
             if (GlobalData.NoADSPurchaser == 0)
@@ -376,8 +378,6 @@ public class GameManager : MonoBehaviour
             }
 
             GameOverWindow.SetActive(true);
-
-            isPlayerDead = true;
 
             var isWinnwerStatus = isWinner ? "_winner" : isDeadFatic ? "_dead_zone" : "_dead_bot";
 

@@ -496,6 +496,7 @@ public class PlayerController : MonoBehaviour
         if (!isDead)
         {
             isDead = true;
+            gManager.GameOver();
             gManager.GeneralCountPlayers--;
             gManager.SpawnDeadInfo(FlagImage.sprite, PlayerName.text);
             Body.SetActive(false);
@@ -505,7 +506,6 @@ public class PlayerController : MonoBehaviour
             anim.enabled = false;
             rBody.bodyType = RigidbodyType2D.Static;
 
-            gManager.GameOver();
             CanvasTransform.gameObject.SetActive(false);
             enabled = false;
         }

@@ -136,6 +136,15 @@ public class GameTests : GameTest
         Wait(2);
         float edge = GameScene.EdgeX - Camera.main.aspect * Camera.main.orthographicSize;
         Assert.InRange(Camera.main.transform.position.x, edge - 0.3f, edge + 0.01f);
+
+        // At the map's edge the wall keeps the player on the floor inside the level.
+        bool right = Column > 1;
+        Walk(right, () => Column == (right ? 3 : 0));
+        Pc.transform.position = new Vector3(right ? 18 : -18, ground);
+        Run(right ? "down MoveJoystick 450 250" : "down MoveJoystick 150 250");
+        Wait(1);
+        Assert.InRange(Math.Abs(PlayerPos.x), 19.7f, 19.76f);
+        Assert.Equal(ground, PlayerPos.y, 3);
     }
 
     [Fact]
@@ -288,7 +297,7 @@ public class GameTests : GameTest
         Assert.True(Gm.isPlayerDead);
         Assert.False(Obj("InputPlayer").activeSelf);
         Assert.Equal("Better luck next time", Text("Title"));
-        Assert.Equal("#29", Text("Top"));
+        Assert.Equal("#30", Text("Top"));
         Assert.Equal("Kills 0", Gm.CountKillsGameOver.text);
         Assert.InRange(GlobalData.Coin, 0, 9);
         Assert.Equal(GlobalData.Coin.ToString(), Text("RewardCoin"));
@@ -622,13 +631,15 @@ public class GameTests : GameTest
 
         StartRound();
         Gm.CountKill = 2;
-        Gm.GeneralCountPlayers = 5;
+        Gm.GeneralCountPlayers = 2;
         Pc.Damage(1000, 1, PlayerPos);
         Wait(0.6f);
         Assert.Equal("You were in the TOP 10!", Text("Title"));
-        Assert.Equal("#4", Text("Top"));
+        Assert.Equal("#2", Text("Top"));
+        // Paid once, though the count then drops to the one left.
         Assert.InRange(GlobalData.Coin - 86, 4, 13);
         Assert.Equal(5, GlobalData.LeadboardKills);
+        Assert.Equal(3, GlobalData.LevelPlayer);
     }
 
     [Fact]

@@ -1,7 +1,8 @@
 // Stand-in for Unity's 2D physics (UnityEngine): Rigidbody2D with gravity, forces and landing on
 // static solid colliders; box and capsule colliders as boxes scaled with the transform;
 // Physics2D.OverlapCircle; trigger enter/stay/exit messages; the default material's friction (0.4)
-// on a body resting on the ground. No rotation or bouncing.
+// on a body resting on the ground; a body moving sideways stopping at a static solid collider's side
+// (not at the one it stands on). No rotation or bouncing.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -94,6 +95,7 @@ namespace UnityEngine
                     rb.velocity += new Vector2(0, Gravity * rb.gravityScale) * dt + rb.force / rb.mass * dt;
                 rb.force = Vector2.zero;
                 Vector2 delta = rb.velocity * dt;
+                if (rb.bodyType == RigidbodyType2D.Dynamic && delta.x != 0) delta.x = Stop(rb, delta.x, colliders, bodies);
                 if (rb.bodyType == RigidbodyType2D.Dynamic && delta.y < 0) delta.y = Land(rb, delta.y, colliders, bodies, dt);
                 rb.transform.position += (Vector3)delta;
             }
@@ -136,6 +138,27 @@ namespace UnityEngine
             if (landed)
                 rb.velocity.x = Math.Sign(rb.velocity.x) * Math.Max(0, Math.Abs(rb.velocity.x) + 0.4f * Gravity * rb.gravityScale * dt);
             return dy;
+        }
+
+        /// <summary>A body moving sideways stops at the side of a solid collider of a static object it does not stand on.</summary>
+        static float Stop(Rigidbody2D rb, float dx, List<Collider2D> colliders, List<Rigidbody2D> bodies)
+        {
+            foreach (var own in rb.gameObject.components.OfType<Collider2D>().Where(c => c.Live))
+            {
+                var b = own.Box();
+                for (int i = 0; i < colliders.Count; i++)
+                {
+                    var s = colliders[i];
+                    if (s.isTrigger || ReferenceEquals(bodies[i], rb) || bodies[i] is Rigidbody2D other && other.bodyType != RigidbodyType2D.Static) continue;
+                    var side = s.Box();
+                    if (b.min.y >= side.max.y - 0.05f || b.max.y <= side.min.y) continue;
+                    if (dx > 0 && b.max.x <= side.min.x + 0.05f && b.max.x + dx > side.min.x) dx = side.min.x - b.max.x;
+                    else if (dx < 0 && b.min.x >= side.max.x - 0.05f && b.min.x + dx < side.max.x) dx = side.max.x - b.min.x;
+                    else continue;
+                    rb.velocity.x = 0;
+                }
+            }
+            return dx;
         }
 
         static bool Overlap((Vector2 min, Vector2 max) a, (Vector2 min, Vector2 max) b) =>
