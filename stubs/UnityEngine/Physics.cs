@@ -115,26 +115,30 @@ namespace UnityEngine
             touching = now;
         }
 
-        /// <summary>A body moving down stops on top of a solid collider of a static object; friction slows it there.</summary>
-        static float Land(Rigidbody2D rb, float dy, List<Collider2D> colliders, List<Rigidbody2D> bodies, float dt)
+        /// <summary>Each box of the body's live colliders with each box of a static object's solid collider.</summary>
+        static IEnumerable<((Vector2 min, Vector2 max) own, (Vector2 min, Vector2 max) solid)> Solids(Rigidbody2D rb,
+            List<Collider2D> colliders, List<Rigidbody2D> bodies)
         {
-            bool landed = false;
             foreach (var own in rb.gameObject.components.OfType<Collider2D>().Where(c => c.Live))
-            {
-                var b = own.Box();
                 for (int i = 0; i < colliders.Count; i++)
                 {
                     var s = colliders[i];
                     if (s.isTrigger || ReferenceEquals(bodies[i], rb) || bodies[i] is Rigidbody2D other && other.bodyType != RigidbodyType2D.Static) continue;
-                    var top = s.Box();
-                    if (b.min.x < top.max.x && b.max.x > top.min.x && b.min.y >= top.max.y - 0.05f && b.min.y + dy < top.max.y)
-                    {
-                        dy = top.max.y - b.min.y;
-                        rb.velocity.y = 0;
-                        landed = true;
-                    }
+                    yield return (own.Box(), s.Box());
                 }
-            }
+        }
+
+        /// <summary>A body moving down stops on top of a solid collider of a static object; friction slows it there.</summary>
+        static float Land(Rigidbody2D rb, float dy, List<Collider2D> colliders, List<Rigidbody2D> bodies, float dt)
+        {
+            bool landed = false;
+            foreach (var (b, top) in Solids(rb, colliders, bodies))
+                if (b.min.x < top.max.x && b.max.x > top.min.x && b.min.y >= top.max.y - 0.05f && b.min.y + dy < top.max.y)
+                {
+                    dy = top.max.y - b.min.y;
+                    rb.velocity.y = 0;
+                    landed = true;
+                }
             if (landed)
                 rb.velocity.x = Math.Sign(rb.velocity.x) * Math.Max(0, Math.Abs(rb.velocity.x) + 0.4f * Gravity * rb.gravityScale * dt);
             return dy;
@@ -143,20 +147,13 @@ namespace UnityEngine
         /// <summary>A body moving sideways stops at the side of a solid collider of a static object it does not stand on.</summary>
         static float Stop(Rigidbody2D rb, float dx, List<Collider2D> colliders, List<Rigidbody2D> bodies)
         {
-            foreach (var own in rb.gameObject.components.OfType<Collider2D>().Where(c => c.Live))
+            foreach (var (b, side) in Solids(rb, colliders, bodies))
             {
-                var b = own.Box();
-                for (int i = 0; i < colliders.Count; i++)
-                {
-                    var s = colliders[i];
-                    if (s.isTrigger || ReferenceEquals(bodies[i], rb) || bodies[i] is Rigidbody2D other && other.bodyType != RigidbodyType2D.Static) continue;
-                    var side = s.Box();
-                    if (b.min.y >= side.max.y - 0.05f || b.max.y <= side.min.y) continue;
-                    if (dx > 0 && b.max.x <= side.min.x + 0.05f && b.max.x + dx > side.min.x) dx = side.min.x - b.max.x;
-                    else if (dx < 0 && b.min.x >= side.max.x - 0.05f && b.min.x + dx < side.max.x) dx = side.max.x - b.min.x;
-                    else continue;
-                    rb.velocity.x = 0;
-                }
+                if (b.min.y >= side.max.y - 0.05f || b.max.y <= side.min.y) continue;
+                if (dx > 0 && b.max.x <= side.min.x + 0.05f && b.max.x + dx > side.min.x) dx = side.min.x - b.max.x;
+                else if (dx < 0 && b.min.x >= side.max.x - 0.05f && b.min.x + dx < side.max.x) dx = side.max.x - b.min.x;
+                else continue;
+                rb.velocity.x = 0;
             }
             return dx;
         }
