@@ -147,6 +147,7 @@ static class GameScene
         admob._bannerId = "game-banner";
         admob._interstitialId = "game-interstitial";
         SceneKit.Obj("Purchaser", null, typeof(CompleteProject.Purchaser));
+        SceneKit.Obj("MainADSManage", null, typeof(MainADSManage)); // pays the round's rewarded video
     }
 
     // ---- Characters -------------------------------------------------------------------------

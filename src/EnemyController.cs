@@ -131,11 +131,11 @@ public class EnemyController : MonoBehaviour
 
         MainCollider = GetComponent<CapsuleCollider2D>();
 
+        randomWeapon = Random.Range(0, 3);
+
         StartWeapon();
 
         GenerateNameAndFlag();
-
-        randomWeapon = Random.Range(0, 3);
 
         SkinManager();
     }
@@ -167,9 +167,9 @@ public class EnemyController : MonoBehaviour
         int randomValue = Random.Range(0, 200);
 
         numberSkin = randomValue < 150 ? -1 :
-                     (randomValue > 150 && randomValue < 160) ? 0 :
-                     (randomValue > 160 && randomValue < 175) ? 5 :
-                     (randomValue > 175 && randomValue < 195) ? 7 : 9;
+                     (randomValue >= 150 && randomValue < 160) ? 0 :
+                     (randomValue >= 160 && randomValue < 175) ? 5 :
+                     (randomValue >= 175 && randomValue < 195) ? 7 : 9;
 
         if (numberSkin != -1)
         {
@@ -220,7 +220,7 @@ public class EnemyController : MonoBehaviour
 
                 ChangeWeapon(0);
             }
-            else if (randomWeapon == 2)
+            else if (randomWeapon == 1)
             {
                 Weapons[1] = AllWeapons[1];
 
@@ -273,7 +273,7 @@ public class EnemyController : MonoBehaviour
         anim.Play("Damage");
 
 
-        if (Health <= 0)
+        if (Health <= 0 && !isDeath)
         {
             Death(dir);
 
@@ -354,6 +354,7 @@ public class EnemyController : MonoBehaviour
     private void TargetEnemyManager()
     {
         List<float> Distances = new List<float>();
+        List<GameObject> NearBots = new List<GameObject>();
 
         if (gManager.AllBots.Count > 1)
         {
@@ -364,11 +365,12 @@ public class EnemyController : MonoBehaviour
                     if (Vector2.Distance(transform.position, gManager.AllBots[i].transform.position) < 10f)
                     {
                         Distances.Add(Vector2.Distance(transform.position, gManager.AllBots[i].transform.position));
+                        NearBots.Add(gManager.AllBots[i]);
                     }
 
                     if (Distances.Count > 1)
                     {
-                        TargetEnemy = Vector2.Distance(transform.position, gManager.AllBots[Distances.IndexOf(Distances.Min())].transform.position) < Vector2.Distance(transform.position, PlayerObj.transform.position) ? gManager.AllBots[Distances.IndexOf(Distances.Min())] : PlayerObj;
+                        TargetEnemy = Vector2.Distance(transform.position, NearBots[Distances.IndexOf(Distances.Min())].transform.position) < Vector2.Distance(transform.position, PlayerObj.transform.position) ? NearBots[Distances.IndexOf(Distances.Min())] : PlayerObj;
                     }
                     else
                     {
@@ -636,7 +638,7 @@ public class EnemyController : MonoBehaviour
                             case 0:
                                 print("Attack");
                                 Approach(true);
-                                isAttack = CurrentWeapon != null ? Vector2.Distance(transform.position, TargetEnemy.transform.position) < 8f : Vector2.Distance(transform.position, TargetEnemy.transform.position) < 0.7f;
+                                isAttack = CurrentWeapon != null ? Vector2.Distance(transform.position, TargetEnemy.transform.position) < 0.8f : Vector2.Distance(transform.position, TargetEnemy.transform.position) < 0.7f;
                                 break;
                             case 1:
                                 isAttack = Vector2.Distance(transform.position, TargetEnemy.transform.position) < 15;
@@ -747,7 +749,7 @@ public class EnemyController : MonoBehaviour
 		{
             OnlySit = true;
 
-            typeMoved = Random.Range(0, 2);
+            typeMoved = Random.Range(0, 3);
 
             if (CurrentWeapon != null && CurrentWeapon.AmmoCaseCount <= 0)
             {

@@ -190,7 +190,7 @@ public class GameManager : MonoBehaviour
             }
         }
 
-        if (GeneralCountPlayers == 1 && !isWinner)
+        if (GeneralCountPlayers == 1 && !isWinner && !isPlayerDead)
         {
             isWinner = true;
             StartCoroutine(GameOverCorountine());
@@ -283,7 +283,7 @@ public class GameManager : MonoBehaviour
         {
             falseDeadTimer -= Time.deltaTime;
         }
-        else
+        else if (!isPlayerDead)
         {
             falseDeadTimer = Random.Range(5, 20);
             GeneralCountPlayers--;
@@ -445,7 +445,7 @@ public class GameManager : MonoBehaviour
             _instatiateLoot.transform.SetParent(parentObject);
             _instatiateLoot.name = _loot.name;
 
-            _instatiateLoot.transform.localPosition = parentObject.position;
+            _instatiateLoot.transform.position = parentObject.position;
             _instatiateLoot.transform.localScale = new Vector2(30, 30);
 
         }

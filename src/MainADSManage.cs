@@ -33,6 +33,12 @@ public class MainADSManage : MonoBehaviour
     videoViewMain.LoadAd(request, _videoId);
   }
 
+  void OnDestroy()
+  {
+    videoViewMain.OnAdRewarded -= VideoHandelReward;
+    videoViewMain.OnAdClosed -= VideoAdClosed;
+  }
+
   public void VideoHandelReward(object sender, Reward args)
   {
     if (SceneManager.GetActiveScene().name == "Main")

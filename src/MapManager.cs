@@ -28,7 +28,7 @@ public class MapManager : MonoBehaviour
     Vector2 currentDotPos, currentPosMap;
 
     float generalDist;
-    int curnumDot;
+    int curnumDot = -1;
     int numberDot = -1;
 
     void Start()
@@ -42,6 +42,7 @@ public class MapManager : MonoBehaviour
                                                 gManager.currentNameLevel).transform.GetChild(0).childCount;
         float dist = Vector2.Distance(Player.position, cManager.borders[0].position);
         numberDot = Mathf.RoundToInt(dist / distBeetween);
+        numberDot = Mathf.Clamp(numberDot, 0, pManager.ContainerBox.Find(x => x.name == gManager.currentNameLevel).transform.GetChild(0).childCount - 1);
         currentDotPos = pManager.ContainerBox.Find(x => x.name == gManager.currentNameLevel).transform.GetChild(0).GetChild(numberDot).position;
         playerPoint.position = currentDotPos;
 

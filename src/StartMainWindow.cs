@@ -23,6 +23,8 @@ public class StartMainWindow : MonoBehaviour
 
     public void GetRewardWindow()
     {
+        if (GlobalData.isReadyShowLevelUp == 0) return;
+
         ParticleCoin.transform.position = LevelRewardWindow.transform.GetChild(0).GetChild(0).position;
         ParticleCoin.Play();
 

@@ -174,9 +174,9 @@ public class WeaponManager : MonoBehaviour
 				panelReload.transform.GetChild (0).GetComponent<Image> ().fillAmount = ((1 / ReloadDelay) * _isReloadTime);
 			}
 			if (_isReloadTime <= 0) {
-				// The reserve covers a full magazine, so only the missing rounds are taken. For
-				// example, magazine 3 of 10 with reserve 25 leaves reserve 18 and magazine 10.
-				if (AmmoCount >= MaxAmmoCase) {
+				// The reserve covers the missing rounds, so only those are taken. For example,
+				// magazine 3 of 10 with reserve 25 leaves reserve 18, with reserve 8 leaves 1.
+				if (AmmoCount >= MaxAmmoCase - AmmoCaseCount) {
 					AmmoCount -= (MaxAmmoCase - AmmoCaseCount);
 					AmmoCaseCount = MaxAmmoCase;
 				} else {

@@ -85,7 +85,12 @@ public class GameTests : GameTest
         foreach (var l in gm.AllLevels)
             foreach (Transform point in l.transform.GetChild(0).GetChild(0))
                 Assert.Contains(Assert.Single(point.Cast<Transform>()).name, names);
-        foreach (var house in gm.AllHouses) Assert.Contains(Assert.Single(house.transform.GetChild(1).Cast<Transform>()).name, names);
+        foreach (var house in gm.AllHouses)
+        {
+            var loot = Assert.Single(house.transform.GetChild(1).Cast<Transform>());
+            Assert.Contains(loot.name, names);
+            Assert.Equal(house.transform.GetChild(1).position, loot.position);
+        }
         Assert.Equal("Tester", Text("Nickname"));
         Assert.Equal("Tester", Pc.PlayerName.text);
         Assert.Equal("us", Pc.FlagImage.sprite.name);
@@ -251,9 +256,9 @@ public class GameTests : GameTest
         var bot = Assert.Single(Gm.AllBots).GetComponent<EnemyController>();
         Assert.Same(Gm.LevelIsCurrent.transform, bot.transform.parent);
 
-        // Away from the player and near a pistol, the bot takes the pistol, then turns on the player.
+        // Away from the player and near a pistol, a bot with empty hands or a bat takes the pistol, then turns on the player.
         bot.transform.position = new Vector3(right ? 5 : -4, PlayerPos.y);
-        Until(() => bot.CurrentWeapon != null, 3);
+        Until(() => bot.CurrentWeapon != null && bot.CurrentWeapon.name == "Pistol", 3);
         Assert.NotEqual("", bot.PlayerName.text);
         Assert.Contains(bot.FlagImage.sprite, Gm.AllFlags);
         Assert.Equal("Pistol", bot.CurrentWeapon.name);
@@ -271,7 +276,7 @@ public class GameTests : GameTest
         Assert.Equal(0, Gm.CountKill);
         Assert.True(Obj("DeadInfo").activeSelf);
         Assert.Equal(bot.PlayerName.text, Obj("DeadInfo").transform.GetChild(0).GetChild(1).GetComponent<Text>().text);
-        Assert.Equal(weapons + 1, Gm.AllWeapons.Count);
+        Assert.Equal(weapons + bot.Weapons.Count(w => w != null), Gm.AllWeapons.Count);
         Assert.Equal("Pistol", Gm.AllWeapons.Last().name);
         Assert.Same(Gm.LevelIsCurrent.transform, Gm.AllWeapons.Last().transform.parent);
 
@@ -465,6 +470,38 @@ public class GameTests : GameTest
     }
 
     [Fact]
+    public void BotsComeArmedEarlyTargetTheNearestInReachAndSwingABatOnlyUpClose()
+    {
+        StartRound("Kit");
+        Gm.SpawnBot(Gm.LevelIsCurrent.transform, 30);
+        Wait(0.02f);
+        var held = Gm.AllBots.Select(b => b.GetComponent<EnemyController>().CurrentWeapon).Where(w => w != null).Select(w => w.name).ToList();
+        Assert.Contains("Bat", held);
+        Assert.Contains("Pistol", held);
+
+        StartRound("Kit");
+        Gm.SpawnBot(Gm.LevelIsCurrent.transform, 4);
+        var bots = Gm.AllBots.Select(b => b.GetComponent<EnemyController>()).ToArray();
+        float[] xs = { 12, -15, 15, 18 }; // the first bot, one out of its reach, two in it
+        for (int i = 0; i < 4; i++) bots[i].transform.position = new Vector3(xs[i], PlayerPos.y);
+        Wait(0.04f);
+        Assert.Same(bots[2].gameObject, bots[0].Target);
+
+        StartRound("Kit");
+        Drop("Pistol", PlayerPos.x);
+        Wait(0.3f);
+        Assert.Equal(1, Pc.numberTypeWeapon);
+        var bot = BotBeside(5, 100);
+        Wait(0.02f);
+        bot.typeWeapon = 0;
+        bot.CurrentWeapon = bot.AllWeapons[0].GetComponent<WeaponManager>(); // a bat against a pistol
+        Wait(0.1f);
+        Assert.False(bot.isAttack);
+        Until(() => bot.isAttack, 3);
+        Assert.InRange(Vector2.Distance(bot.transform.position, PlayerPos), 0, 0.8f);
+    }
+
+    [Fact]
     public void ArmorTakesWholeHitsBeforeHealthAndDamageIsCutBelowLevel5()
     {
         StartRound();
@@ -592,6 +629,12 @@ public class GameTests : GameTest
         Wait(1.5f);
         Assert.False(pistol.isReload);
         Assert.Equal(7, pistol.AmmoCaseCount);
+
+        pistol.AmmoCount = 6; // less than a magazine, more than the one round missing
+        Run("PlayerController.ReloadWeapon");
+        Wait(1.6f);
+        Assert.Equal(8, pistol.AmmoCaseCount);
+        Assert.Equal(5, pistol.AmmoCount);
     }
 
     [Fact]
@@ -671,11 +714,6 @@ public class GameTests : GameTest
     public void TheRewardedVideoDoublesTheCoinsOnce()
     {
         StartRound();
-        // Replay passes through the menu, whose ad manager hands a video's reward to the round.
-        Run("GameManager.Buttons Replay");
-        Until(() => SceneManager.GetActiveScene().name == "Main", 1);
-        Until(() => SceneManager.GetActiveScene().name == "Game", 10);
-        Wait(0.5f);
         Gm.CountKill = 4;
         Pc.Damage(1000, 1, PlayerPos);
         Wait(0.6f);

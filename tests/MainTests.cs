@@ -308,7 +308,7 @@ public class MainTests : GameTest
         Run("DayliReward.OpenVideoReward");
         Assert.True(Active("RewardedVideoWindow"));
         Run("MainADSManage.ShowVideo");
-        Wait(0.02f); // the video ends
+        Wait(0.02f); // the video ends; the first menu's ad manager, destroyed, no longer answers it
         Assert.False(Active("RewardedVideoWindow"));
         Assert.True(Active("RewardedWindow"));
         Run("DayliReward.GetRewarded");

@@ -65,7 +65,8 @@ namespace UnityEngine
 
         public void SetActive(bool value)
         {
-            if (activeSelfState == value || destroyed) return;
+            if (destroyed) throw new MissingReferenceException("The object of type 'GameObject' has been destroyed but you are still trying to access it.");
+            if (activeSelfState == value) return;
             activeSelfState = value;
             Engine.Refresh(this);
         }

@@ -152,6 +152,7 @@ namespace UnityEngine
         public const float Rad2Deg = 57.29578f;
         public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
         public static float Clamp01(float v) => v < 0 ? 0 : v > 1 ? 1 : v;
+        public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
     }
