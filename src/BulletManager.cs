@@ -23,7 +23,7 @@ public class BulletManager : MonoBehaviour
         }
         if (col.CompareTag("Enemy"))
         {
-            col.gameObject.GetComponent<EnemyController>().Damage((int)Damage, number, (Vector2)transform.position,isPlayer);
+            col.gameObject.GetComponent<EnemyController>().Damage(Damage, number, transform.position,isPlayer);
             
         }
         else if (col.CompareTag("Player"))

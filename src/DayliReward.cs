@@ -34,7 +34,7 @@ public class DayliReward : MonoBehaviour
             SaveDate();
         }
         currentDate = new System.DateTime(savedDate[2], savedDate[1], savedDate[0]);
-        countDay = int.Parse(System.DateTime.Now.Subtract(currentDate).Days.ToString());
+        countDay = System.DateTime.Now.Subtract(currentDate).Days;
         if (isAddTime == 1)
         {
           
@@ -152,10 +152,10 @@ public class DayliReward : MonoBehaviour
     {
         if (MainWindow.activeSelf)
         {
-            countHour = -int.Parse(System.DateTime.Now.Subtract(newRewardedTime).Hours.ToString());
-            countMinute = -int.Parse(System.DateTime.Now.Subtract(newRewardedTime).Minutes.ToString());
-            countSecond = -int.Parse(System.DateTime.Now.Subtract(newRewardedTime).Seconds.ToString());
-            isReadyOpenChest = isWaitRewarded == 1 ? true : false;
+            countHour = -System.DateTime.Now.Subtract(newRewardedTime).Hours;
+            countMinute = -System.DateTime.Now.Subtract(newRewardedTime).Minutes;
+            countSecond = -System.DateTime.Now.Subtract(newRewardedTime).Seconds;
+            isReadyOpenChest = isWaitRewarded == 1;
             TimeText.text = isWaitRewarded == 1 ? "Get Rewarded" : (countHour) + ":" + (countMinute).ToString("00") + ":" + (countSecond).ToString("00");
             if (isWaitRewarded == 0)
             {

@@ -541,7 +541,7 @@ public class EnemyController : MonoBehaviour
             velocityMagnitude = -velocityMagnitude;
 
         if (isSit)
-            isSit = velocityMagnitude > 0.5f ? false : true;
+            isSit = velocityMagnitude <= 0.5f;
 
         if (velocityMagnitude < 0)
             velocityMagnitude = -velocityMagnitude;
@@ -555,13 +555,13 @@ public class EnemyController : MonoBehaviour
                     if (Target.transform.position.x < transform.position.x)
                     {
                         transform.localScale = new Vector2(1, 1);
-                        isWalkBack = rBody.velocity.x > 0.1f ? true : false;
+                        isWalkBack = rBody.velocity.x > 0.1f;
                     }
 
                     else if (Target.transform.position.x > transform.position.x)
                     {
                         transform.localScale = new Vector2(-1, 1);
-                        isWalkBack = rBody.velocity.x < -0.1f ? true : false;
+                        isWalkBack = rBody.velocity.x < -0.1f;
                     }
                 }
             }
@@ -937,11 +937,11 @@ public class EnemyController : MonoBehaviour
                 {
                     if (start)
                     {
-                        CurrentWeapon.GetComponent<WeaponManager>().Shoot();
+                        CurrentWeapon.Shoot();
                     }
                     else
                     {
-                        CurrentWeapon.GetComponent<WeaponManager>().StopShoot();
+                        CurrentWeapon.StopShoot();
                     }
                 }
                 else
@@ -977,17 +977,17 @@ public class EnemyController : MonoBehaviour
     {
         if (typeWeapon != 0)
         {
-            GameObject bul = Instantiate(CurrentWeapon.name == "Shotgun" ? BulletShotgun : Bullet, CurrentWeapon.GetComponent<WeaponManager>().Firepos.position, Quaternion.Euler(0, 0, Quaternion.identity.z + Random.Range(-2, 2)));
+            GameObject bul = Instantiate(CurrentWeapon.name == "Shotgun" ? BulletShotgun : Bullet, CurrentWeapon.Firepos.position, Quaternion.Euler(0, 0, Quaternion.identity.z + Random.Range(-2, 2)));
 
             if (CurrentWeapon.name == "Shotgun")
             {
                 bul.transform.localScale = new Vector2(transform.localScale.x > 0 ? 1 : -1, bul.transform.localScale.y);
-                bul.GetComponent<Bullet_Shotgun>().Damage = Random.Range(CurrentWeapon.GetComponent<WeaponManager>().Damage[0], CurrentWeapon.GetComponent<WeaponManager>().Damage[1]);
+                bul.GetComponent<Bullet_Shotgun>().Damage = Random.Range(CurrentWeapon.Damage[0], CurrentWeapon.Damage[1]);
             }
             else
             {
                 bul.GetComponent<Rigidbody2D>().velocity = transform.localScale.x > 0 ? -bul.transform.right * 30 : bul.transform.right * 30;
-                bul.GetComponent<BulletManager>().Damage = Random.Range(CurrentWeapon.GetComponent<WeaponManager>().Damage[0], CurrentWeapon.GetComponent<WeaponManager>().Damage[1]);
+                bul.GetComponent<BulletManager>().Damage = Random.Range(CurrentWeapon.Damage[0], CurrentWeapon.Damage[1]);
             }
 
             Destroy(bul, 0.5f);

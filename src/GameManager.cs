@@ -160,7 +160,7 @@ public class GameManager : MonoBehaviour
 
         GeneralCountPlayersText.text = GeneralCountPlayers.ToString();
 
-        isFatic = currentNameLevel == nameClosedZone.Find(x => x == currentNameLevel) ? true : false;
+        isFatic = currentNameLevel == nameClosedZone.Find(x => x == currentNameLevel);
 
         CountKillsText.text = CountKill.ToString();
 
@@ -339,7 +339,7 @@ public class GameManager : MonoBehaviour
             }
             else
             {
-                GlobalData.ExpPlayer += (0.1f) + ((float)CountKill * 0.01f);
+                GlobalData.ExpPlayer += 0.1f + CountKill * 0.01f;
             }
 
             if (GlobalData.ExpPlayer >= 1)

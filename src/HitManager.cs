@@ -22,7 +22,7 @@ public class HitManager : MonoBehaviour
         }
         if (col.CompareTag("Enemy"))
         {
-            col.gameObject.GetComponent<EnemyController>().Damage(Damage, number, (Vector2)transform.position, isPlayer);
+            col.gameObject.GetComponent<EnemyController>().Damage(Damage, number, transform.position, isPlayer);
         }
         else if (col.CompareTag("Player"))
         {

@@ -137,8 +137,8 @@ public class MissionManager : MonoBehaviour {
 			}
 		} else {
 			LoadData ();
-			int checkDay = -int.Parse (DateTime.Now.Subtract (newDay).Days.ToString ());
-			int checkWeek = -int.Parse (DateTime.Now.Subtract (newWeek).Days.ToString ());
+			int checkDay = -DateTime.Now.Subtract (newDay).Days;
+			int checkWeek = -DateTime.Now.Subtract (newWeek).Days;
 			print (checkWeek);
 
 			if (checkDay == 0) {

@@ -343,7 +343,7 @@ public class PlayerController : MonoBehaviour
             maqX = -maqX;
         // Crouching ends on its own once horizontal speed exceeds 0.5.
         if (isSit)
-            isSit = maqX > 0.5f ? false : true;
+            isSit = maqX <= 0.5f;
 
         // Crouching shrinks the capsule from 2.76 to 1.77 high and lowers its centre from -0.12 to
         // -0.59, so the feet stay roughly in place.
@@ -351,7 +351,7 @@ public class PlayerController : MonoBehaviour
         MainCollider.size = isSit ? new Vector2(0.5f, 1.77f) : new Vector2(0.5f, 2.76f);
 
         if(CurrentWeapon != null && numberTypeWeapon != 0)
-            CurrentWeapon.GetComponent<WeaponManager>().Velocity = maqX >= 2.1 ? true : false;
+            CurrentWeapon.GetComponent<WeaponManager>().Velocity = maqX >= 2.1;
         // Moving against the aim direction caps speed at 2 instead of 4.5.
         MaxMoveSpeed = isWalkBack ? 2f : 4.5f;
         if (waitAnimShoot > 0)
@@ -749,8 +749,7 @@ public class PlayerController : MonoBehaviour
 
             // The new weapon's type is applied at once, even though the weapon ends up in the
             // first free slot or in place of the selected one.
-            int typeWeapon = obj.GetComponent<WeaponManager>().WeaponType;
-            numberTypeWeapon = typeWeapon;
+            numberTypeWeapon = obj.GetComponent<WeaponManager>().WeaponType;
             // Slot 0 fills first and is selected. Filling slot 1 selects it and hides slot 0's
             // weapon.
             if (WeaponsEqipid[0] == null)
