@@ -284,13 +284,13 @@ public class EnemyController : MonoBehaviour
                 MissionChecker();
 			}
 
-            GameObject par = Instantiate(ParticleExtraBlood, pos, Quaternion.identity);
-            Destroy(par, 1);
+            GameObject particle = Instantiate(ParticleExtraBlood, pos, Quaternion.identity);
+            Destroy(particle, 1);
         }
         else if (Armor <= 0)
         {
-            GameObject par = Instantiate(ParticleBlood, pos, Quaternion.identity);
-            Destroy(par, 1);
+            GameObject particle = Instantiate(ParticleBlood, pos, Quaternion.identity);
+            Destroy(particle, 1);
         }
     }
     private void Death(float dir)
@@ -868,12 +868,12 @@ public class EnemyController : MonoBehaviour
     {
         ChangeWeapon(obj.GetComponent<WeaponManager>().WeaponType);
 
-        GameObject obj2 = AllWeapons.Find(x => x.name == obj.name);
-        Weapons[typeWeapon] = obj2;
-        obj2.SetActive(true);
+        GameObject newWeaponObj = AllWeapons.Find(x => x.name == obj.name);
+        Weapons[typeWeapon] = newWeaponObj;
+        newWeaponObj.SetActive(true);
         if (CurrentWeapon != null)
             CurrentWeapon.gameObject.SetActive(false);
-        CurrentWeapon = obj2.GetComponent<WeaponManager>();
+        CurrentWeapon = newWeaponObj.GetComponent<WeaponManager>();
         gManager.AllWeapons.Remove(obj);
         Destroy(obj);
         TargetWeapon = null;
@@ -977,20 +977,20 @@ public class EnemyController : MonoBehaviour
     {
         if (typeWeapon != 0)
         {
-            GameObject bul = Instantiate(CurrentWeapon.name == "Shotgun" ? BulletShotgun : Bullet, CurrentWeapon.Firepos.position, Quaternion.Euler(0, 0, Quaternion.identity.z + Random.Range(-2, 2)));
+            GameObject bullet = Instantiate(CurrentWeapon.name == "Shotgun" ? BulletShotgun : Bullet, CurrentWeapon.Firepos.position, Quaternion.Euler(0, 0, Quaternion.identity.z + Random.Range(-2, 2)));
 
             if (CurrentWeapon.name == "Shotgun")
             {
-                bul.transform.localScale = new Vector2(transform.localScale.x > 0 ? 1 : -1, bul.transform.localScale.y);
-                bul.GetComponent<Bullet_Shotgun>().Damage = Random.Range(CurrentWeapon.Damage[0], CurrentWeapon.Damage[1]);
+                bullet.transform.localScale = new Vector2(transform.localScale.x > 0 ? 1 : -1, bullet.transform.localScale.y);
+                bullet.GetComponent<Bullet_Shotgun>().Damage = Random.Range(CurrentWeapon.Damage[0], CurrentWeapon.Damage[1]);
             }
             else
             {
-                bul.GetComponent<Rigidbody2D>().velocity = transform.localScale.x > 0 ? -bul.transform.right * 30 : bul.transform.right * 30;
-                bul.GetComponent<BulletManager>().Damage = Random.Range(CurrentWeapon.Damage[0], CurrentWeapon.Damage[1]);
+                bullet.GetComponent<Rigidbody2D>().velocity = transform.localScale.x > 0 ? -bullet.transform.right * 30 : bullet.transform.right * 30;
+                bullet.GetComponent<BulletManager>().Damage = Random.Range(CurrentWeapon.Damage[0], CurrentWeapon.Damage[1]);
             }
 
-            Destroy(bul, 0.5f);
+            Destroy(bullet, 0.5f);
 
             CurrentWeapon.GetComponent<AudioSource>().Play();
             CurrentWeapon.transform.GetChild(0).GetComponent<SpriteRenderer>().color = Color.white;

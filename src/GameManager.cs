@@ -70,12 +70,12 @@ public class GameManager : MonoBehaviour
     private bool isHouse;
     private bool isClosed;
     private bool isSlowMotion;
-    private bool isFatic;
+    private bool isInClosedZone;
     private bool isWinner;
     private bool isRewarded;
-    private bool isDeadFatic;
+    private bool isDeadInClosedZone;
 
-    private float timerFatic = 1;
+    private float timerClosedZone = 1;
     private float minutes;
     private float seconds;
     private float secontToClosed;
@@ -84,7 +84,7 @@ public class GameManager : MonoBehaviour
     private int[] numberNextClosedZone;
     private GameObject[] objNextClosedZone;
     private int countCloseZone;
-    private int IsRewardedCoin;
+    private int rewardedVideoCoin;
     private int countTransferAnalitics;
     private int countWayAnalitics;
     private int countHouseAnalitics;
@@ -156,11 +156,11 @@ public class GameManager : MonoBehaviour
         TravelButton.transform.parent.gameObject.SetActive(TravelButton.activeSelf || TravelButtonHouse.activeSelf);
 
         GetArrowCurrentPath();
-        FaticManager();
+        ClosedZoneDamageManager();
 
         GeneralCountPlayersText.text = GeneralCountPlayers.ToString();
 
-        isFatic = currentNameLevel == nameClosedZone.Find(x => x == currentNameLevel);
+        isInClosedZone = currentNameLevel == nameClosedZone.Find(x => x == currentNameLevel);
 
         CountKillsText.text = CountKill.ToString();
 
@@ -249,27 +249,27 @@ public class GameManager : MonoBehaviour
 
     }
     #endregion
-    #region Fatic
-    void FaticManager()
+    #region ClosedZoneDamage
+    void ClosedZoneDamageManager()
     {
         if (!isPlayerDead)
         {
-            BluePanel.color = isFatic ? new Color(BluePanel.color.r, BluePanel.color.g, BluePanel.color.b, 0.177f) : new Color(BluePanel.color.r, BluePanel.color.g, BluePanel.color.b, 0);
+            BluePanel.color = isInClosedZone ? new Color(BluePanel.color.r, BluePanel.color.g, BluePanel.color.b, 0.177f) : new Color(BluePanel.color.r, BluePanel.color.g, BluePanel.color.b, 0);
 
-            if (isFatic)
+            if (isInClosedZone)
             {
-                if (timerFatic > 0)
+                if (timerClosedZone > 0)
                 {
-                    timerFatic -= Time.deltaTime;
+                    timerClosedZone -= Time.deltaTime;
                 }
                 else
                 {
                     player.GetComponent<PlayerController>().Damage(5, 0, player.transform.position);
-                    timerFatic = 1;
+                    timerClosedZone = 1;
 
                     if (player.GetComponent<PlayerController>().Health <= 0)
                     {
-                        isDeadFatic = true;
+                        isDeadInClosedZone = true;
                     }
                 }
             }
@@ -356,7 +356,7 @@ public class GameManager : MonoBehaviour
             // REWARDE MONEY
             rewardedCoin = isWinner ? 80 + (CountKill * 2) : Random.Range(0, 10) + (CountKill * 2);
 
-            IsRewardedCoin = rewardedCoin * 2;
+            rewardedVideoCoin = rewardedCoin * 2;
             GlobalData.Coin += rewardedCoin;
             PlayerPrefs.SetInt("Coin", GlobalData.Coin);
 
@@ -379,7 +379,7 @@ public class GameManager : MonoBehaviour
 
             GameOverWindow.SetActive(true);
 
-            var isWinnwerStatus = isWinner ? "_winner" : isDeadFatic ? "_dead_zone" : "_dead_bot";
+            var isWinnwerStatus = isWinner ? "_winner" : isDeadInClosedZone ? "_dead_zone" : "_dead_bot";
 
             var analiticsStats = $"tr:{countTransferAnalitics}_way:{countWayAnalitics}_house:{countHouseAnalitics}{isWinnwerStatus}";
 
@@ -395,14 +395,14 @@ public class GameManager : MonoBehaviour
     {
         if (!isRewarded)
         {
-            GlobalData.Coin += IsRewardedCoin;
+            GlobalData.Coin += rewardedVideoCoin;
             PlayerPrefs.SetInt("Coin", GlobalData.Coin);
 
-            GlobalData.MissionValue[5] += IsRewardedCoin;
+            GlobalData.MissionValue[5] += rewardedVideoCoin;
             PlayerPrefs.SetInt("MissionValue" + 5, GlobalData.MissionValue[5]);
             print("Mission 5: " + GlobalData.MissionValue[5]);
 
-            RewardCoin.text = IsRewardedCoin.ToString();
+            RewardCoin.text = rewardedVideoCoin.ToString();
 
             VideoRewardedButton.SetActive(false);
 
@@ -713,9 +713,9 @@ public class GameManager : MonoBehaviour
                     break;
 
                 case 5:
-                    string[] names_fath = new string[] { "A2", "A1", "B1", "C1" };
+                    string[] names_fifth = new string[] { "A2", "A1", "B1", "C1" };
 
-                    foreach (var _name in names_fath)
+                    foreach (var _name in names_fifth)
                     {
                         bool isFind = false;
                         foreach (var item in isCloseBoxObj)
@@ -766,9 +766,9 @@ public class GameManager : MonoBehaviour
                     break;
 
                 case 6:
-                    string[] names_fath_2 = new string[] { "A2", "A1", "B1", "C1" };
+                    string[] names_sixth = new string[] { "A2", "A1", "B1", "C1" };
 
-                    foreach (var _name in names_fath_2)
+                    foreach (var _name in names_sixth)
                     {
                         bool isFind = false;
                         foreach (var item in isCloseBoxObj)

@@ -58,7 +58,7 @@ public class Main : MonoBehaviour
 
   public Animator BlackPanel;
 
-  private string numberFlag = "us";
+  private string nameFlag = "us";
   private float timeProgress = 2;
 
   private int[] priceAvatars = new int[] { 0, 0, 0, 250, 350, 650, 1000 };
@@ -98,7 +98,7 @@ public class Main : MonoBehaviour
     {
       NameInput.text = GlobalData.Nickname;
       FlagSelected.sprite = AllFalgSprite.Find(x => x.name == GlobalData.nameFlag);
-      numberFlag = GlobalData.nameFlag;
+      nameFlag = GlobalData.nameFlag;
     }
 
     for (int i = 0; i < NoADSButtons.Length; i++)
@@ -441,7 +441,7 @@ public class Main : MonoBehaviour
   {
     FlagSelected.sprite = AllFalgSprite.Find(x => x.name == image.sprite.name);
     FlagImageMain.sprite = FlagSelected.sprite;
-    numberFlag = AllFalgSprite.Find(x => x.name == image.sprite.name).name;
+    nameFlag = AllFalgSprite.Find(x => x.name == image.sprite.name).name;
     StartCoroutine(SelectFlagCorountine(false));
   }
 
@@ -540,8 +540,8 @@ public class Main : MonoBehaviour
     PlayerPrefs.SetString("Nickname", NameInput.text);
     NicknameMain.text = GlobalData.Nickname;
 
-    GlobalData.nameFlag = numberFlag;
-    PlayerPrefs.SetString("NumberFlag", numberFlag);
+    GlobalData.nameFlag = nameFlag;
+    PlayerPrefs.SetString("NumberFlag", nameFlag);
 
     BlackPanel.Play("Close");
 

@@ -93,9 +93,9 @@ public class MapManager : MonoBehaviour
         playerPoint.position = Vector2.MoveTowards(playerPoint.position, currentDotPos, Time.deltaTime * Vector2.Distance(playerPoint.position, currentDotPos));
         Compas.GetChild(0).localPosition = compasPos;
 
-        Vector2 distDiect = playerPoint.position - (Vector3)currentDotPos;
-        distDiect.Normalize();
-        float rot_z = Mathf.Atan2(distDiect.y, distDiect.x) * Mathf.Rad2Deg;
+        Vector2 direction = playerPoint.position - (Vector3)currentDotPos;
+        direction.Normalize();
+        float rot_z = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
         playerPoint.rotation = Quaternion.Lerp(playerPoint.rotation, Quaternion.Euler(0f, 0f, rot_z + 90), Time.deltaTime * 5);
 
         if (pManager._dotCurrentKeys.Count > 0)

@@ -503,15 +503,15 @@ public class MissionManager : MonoBehaviour {
 	}
 
 	public void GetGift(GameObject obj) {
-		int desc = int.Parse (obj.name);
-		GlobalData.Coin += coinMission [GlobalData.SelectedActiveMission [desc]];
+		int numberCase = int.Parse (obj.name);
+		GlobalData.Coin += coinMission [GlobalData.SelectedActiveMission [numberCase]];
 		PlayerPrefs.SetInt ("Coin", GlobalData.Coin);
 
-		GlobalData.ExpPlayer += expMission [GlobalData.SelectedActiveMission [desc]];
+		GlobalData.ExpPlayer += expMission [GlobalData.SelectedActiveMission [numberCase]];
 		PlayerPrefs.SetFloat ("ExpPlayer", GlobalData.ExpPlayer);
 
 		//Active chest
-		GlobalData.CountDayliStars += starMission [GlobalData.SelectedActiveMission [desc]];
+		GlobalData.CountDayliStars += starMission [GlobalData.SelectedActiveMission [numberCase]];
 		if (GlobalData.CountDayliStars >= 30) {
 			if (GlobalData.isOpenedChest [0] != 1) {
 				GetChest (0, IconChest [0].transform.position);
@@ -533,7 +533,7 @@ public class MissionManager : MonoBehaviour {
 				PlayerPrefs.SetInt ("isOpenedChest" + 2, GlobalData.isOpenedChest [2]);
 			}
 		}
-		GlobalData.CountWeekStars += starMission [GlobalData.SelectedActiveMission [desc]];
+		GlobalData.CountWeekStars += starMission [GlobalData.SelectedActiveMission [numberCase]];
 		if (GlobalData.CountWeekStars >= 700) {
 			if (GlobalData.isOpenedChest [3] != 1) {
 				GetChest (3, IconChest [3].transform.position);
@@ -555,8 +555,8 @@ public class MissionManager : MonoBehaviour {
 		WeekStarText.text = GlobalData.CountWeekStars.ToString ();
 		DayliSliderImage.fillAmount = GlobalData.CountDayliStars * .01f;
 
-		GlobalData.isCompliteMission [desc] = 1;
-		PlayerPrefs.SetInt ("isCompliteMission" + desc, GlobalData.isCompliteMission [desc]);
+		GlobalData.isCompliteMission [numberCase] = 1;
+		PlayerPrefs.SetInt ("isCompliteMission" + numberCase, GlobalData.isCompliteMission [numberCase]);
 
 		obj.transform.GetChild (6).gameObject.SetActive (true);
 		obj.transform.GetChild (5).GetChild (1).GetComponent <Text> ().text = "Complite";

@@ -18,7 +18,7 @@ public class PathManager : MonoBehaviour
 
     private List<List<Transform>> _allPath = new List<List<Transform>>();
     private List<GameObject> _dotKeys = new List<GameObject>();
-    private Transform curStartDot,startSyns,endSyns,BoxEnd;
+    private Transform curStartDot,startDot,endDot,BoxEnd;
     private Camera mainCam;
     
 
@@ -132,13 +132,13 @@ public class PathManager : MonoBehaviour
         {
             if (_path.Count == 1)
             {
-                VSynsLine(_path[i].GetChild(0), startSyns, endSyns);
+                AddDotsBetween(_path[i].GetChild(0), startDot, endDot);
             }
             else
             {
                 if (i == 0)
                 {
-                    VSynsLine(_path[i].GetChild(0), startSyns, keyDotNext(_path[i], _path[i + 1]));
+                    AddDotsBetween(_path[i].GetChild(0), startDot, keyDotNext(_path[i], _path[i + 1]));
                 }
                 else
                 {
@@ -148,11 +148,11 @@ public class PathManager : MonoBehaviour
 
                     if (i < _path.Count - 1)
                     {
-                        VSynsLine(_path[i].GetChild(0), _dotKeys[_dotKeys.Count - 1].transform, keyDotNext(_path[i], _path[i + 1]));
+                        AddDotsBetween(_path[i].GetChild(0), _dotKeys[_dotKeys.Count - 1].transform, keyDotNext(_path[i], _path[i + 1]));
                     }
                     else
                     {
-                        VSynsLine(_path[i].GetChild(0), _dotKeys[_dotKeys.Count - 1].transform, endSyns);
+                        AddDotsBetween(_path[i].GetChild(0), _dotKeys[_dotKeys.Count - 1].transform, endDot);
                     }
                 }
             }
@@ -167,26 +167,26 @@ public class PathManager : MonoBehaviour
     private void CreatePlayerPos()
     {
 
-        List<float> minRangPlayerRG = new List<float>();
+        List<float> minRangPlayer = new List<float>();
         for (int i = 0; i < ContainerBox.Count; i++)
         {
-            minRangPlayerRG.Add(Vector2.Distance(Player.position, ContainerBox[i].transform.position));
+            minRangPlayer.Add(Vector2.Distance(Player.position, ContainerBox[i].transform.position));
         }
 
-        var box = ContainerBox[minRangPlayerRG.IndexOf(minRangPlayerRG.Min())];
+        var box = ContainerBox[minRangPlayer.IndexOf(minRangPlayer.Min())];
         BoxStart = box.transform;
         curStartDot = BoxStart;
 
-        List<float> minRangDotRG = new List<float>();
+        List<float> minRangDot = new List<float>();
         for (int i = 0; i < box.transform.GetChild(0).childCount; i++)
         {
 
-            minRangDotRG.Add(Vector2.Distance(Player.position, box.transform.GetChild(0).GetChild(i).position));
+            minRangDot.Add(Vector2.Distance(Player.position, box.transform.GetChild(0).GetChild(i).position));
         }
 
-        var dot = box.transform.GetChild(0).GetChild(minRangDotRG.IndexOf(minRangDotRG.Min())).gameObject;
+        var dot = box.transform.GetChild(0).GetChild(minRangDot.IndexOf(minRangDot.Min())).gameObject;
 
-        startSyns = dot.transform;
+        startDot = dot.transform;
         AllClear();
         Target.SetActive(false);
         Line.gameObject.SetActive(false);
@@ -198,25 +198,25 @@ public class PathManager : MonoBehaviour
     {
         Vector3 newPos = new Vector3(mainCam.ScreenToWorldPoint(Input.mousePosition).x, mainCam.ScreenToWorldPoint(Input.mousePosition).y, 0);
  
-        List<float> minRangPlayerRG = new List<float>();
+        List<float> minRangPlayer = new List<float>();
         for (int i = 0; i < ContainerBox.Count; i++)
         {
-            minRangPlayerRG.Add(Vector2.Distance(newPos, ContainerBox[i].transform.position));
+            minRangPlayer.Add(Vector2.Distance(newPos, ContainerBox[i].transform.position));
         }
 
-        var box = ContainerBox[minRangPlayerRG.IndexOf(minRangPlayerRG.Min())];
+        var box = ContainerBox[minRangPlayer.IndexOf(minRangPlayer.Min())];
 
         BoxEnd = box.transform;
 
-        List<float> minRangDotRG = new List<float>();
+        List<float> minRangDot = new List<float>();
         for (int i = 0; i < box.transform.GetChild(0).childCount; i++)
         {
-            minRangDotRG.Add(Vector2.Distance(newPos, box.transform.GetChild(0).GetChild(i).position));
+            minRangDot.Add(Vector2.Distance(newPos, box.transform.GetChild(0).GetChild(i).position));
         }
 
-        var dot = box.transform.GetChild(0).GetChild(minRangDotRG.IndexOf(minRangDotRG.Min())).gameObject;
+        var dot = box.transform.GetChild(0).GetChild(minRangDot.IndexOf(minRangDot.Min())).gameObject;
 
-        endSyns = dot.transform;
+        endDot = dot.transform;
 
 
         FindPath();
@@ -236,19 +236,19 @@ public class PathManager : MonoBehaviour
     }
 
 
-    private void VSynsLine(Transform box, Transform start, Transform end)
+    private void AddDotsBetween(Transform box, Transform start, Transform end)
     {
-        List<Transform> allSyns = new List<Transform>();
+        List<Transform> allDots = new List<Transform>();
         for (int i = 0; i < box.parent.GetComponent<NeighborManager>().allDot.Count; i++)
         {
-            allSyns.Add(box.parent.GetComponent<NeighborManager>().allDot[i]);
+            allDots.Add(box.parent.GetComponent<NeighborManager>().allDot[i]);
         }
-        var pos1 = allSyns.IndexOf(start);
-        var pos2 = allSyns.IndexOf(end);
+        var pos1 = allDots.IndexOf(start);
+        var pos2 = allDots.IndexOf(end);
 
         for (int i = pos1; i < pos2 ? i < pos2 : i > pos2; i += pos1 < pos2 ? 1 : -1)
         {
-            _dotKeys.Add(allSyns[i].gameObject);
+            _dotKeys.Add(allDots[i].gameObject);
         }
     }
 

@@ -122,14 +122,14 @@ public class PlayerController : MonoBehaviour
     /// Absolute horizontal speed, used for the sit check, animation speed and the weapon's Velocity
     /// flag.
     /// </summary>
-    float maqX;
+    float speedX;
     float timerHealth;
     int KitCount;
     /// <summary>
     /// Bag fullness as a rounded percentage, set by InventoryManager; ammo pickups are refused when
     /// it equals 100.
     /// </summary>
-    int InvectoryLengh;
+    int InventoryLengh;
     /// <summary>
     /// Index of the selected loadout slot, 0 or 1.
     /// </summary>
@@ -171,7 +171,7 @@ public class PlayerController : MonoBehaviour
         InputPlayer();
         MuzzleFlashManager();
         InventoryManager();
-        HeathManager();
+        HealthManager();
         UICasesManager();
         ButtonsChangeManager();
 
@@ -306,15 +306,15 @@ public class PlayerController : MonoBehaviour
     /// </summary>
     void InventoryManager()
     {
-        InvectoryLengh = Mathf.RoundToInt(100 / InventoryLenghMax * ((Weapons[1] != null ? Weapons[1].GetComponent<WeaponManager>().AmmoCount:0) +
+        InventoryLengh = Mathf.RoundToInt(100 / InventoryLenghMax * ((Weapons[1] != null ? Weapons[1].GetComponent<WeaponManager>().AmmoCount:0) +
              (Weapons[2] != null ? Weapons[2].GetComponent<WeaponManager>().AmmoCount:0) +
              (Weapons[0] != null ? 10:0) +
              (Weapons[1] != null ? 10 : 0) +
              (Weapons[2] != null ? 10 : 0)));
 
         // Under 25 uses sprite 0, 25 to 84 sprite 1, and 85 or more sprite 2.
-        BagImage.sprite = InvectoryLengh < 25 ? BagSprites[0]
-            : InvectoryLengh >= 25 && InvectoryLengh < 85 ? BagSprites[1] : BagSprites[2];
+        BagImage.sprite = InventoryLengh < 25 ? BagSprites[0]
+            : InventoryLengh >= 25 && InventoryLengh < 85 ? BagSprites[1] : BagSprites[2];
         ArmorText.text = Armor.ToString();
     }
     void InputPlayer()
@@ -338,12 +338,12 @@ public class PlayerController : MonoBehaviour
         // The pickup button appears while a weapon or pickup is in reach.
         DragButton.SetActive(isWeapon || targetAmmo != null);
 
-        maqX = rBody.velocity.x;
-        if (maqX < 0)
-            maqX = -maqX;
+        speedX = rBody.velocity.x;
+        if (speedX < 0)
+            speedX = -speedX;
         // Crouching ends on its own once horizontal speed exceeds 0.5.
         if (isSit)
-            isSit = maqX <= 0.5f;
+            isSit = speedX <= 0.5f;
 
         // Crouching shrinks the capsule from 2.76 to 1.77 high and lowers its centre from -0.12 to
         // -0.59, so the feet stay roughly in place.
@@ -351,13 +351,13 @@ public class PlayerController : MonoBehaviour
         MainCollider.size = isSit ? new Vector2(0.5f, 1.77f) : new Vector2(0.5f, 2.76f);
 
         if(CurrentWeapon != null && numberTypeWeapon != 0)
-            CurrentWeapon.GetComponent<WeaponManager>().Velocity = maqX >= 2.1;
+            CurrentWeapon.GetComponent<WeaponManager>().Velocity = speedX >= 2.1;
         // Moving against the aim direction caps speed at 2 instead of 4.5.
         MaxMoveSpeed = isWalkBack ? 2f : 4.5f;
         if (waitAnimShoot > 0)
             waitAnimShoot -= Time.deltaTime;
 
-        anim.SetFloat("speed move", maqX);
+        anim.SetFloat("speed move", speedX);
         anim.SetBool("isBack", isWalkBack);
         anim.SetBool("isFire", isShooting);
         anim.SetInteger("weapon type", numberTypeWeapon);
@@ -415,7 +415,7 @@ public class PlayerController : MonoBehaviour
     }
     /// <summary>
     /// Does nothing at exactly 100 health. Otherwise it bumps mission counter 3 and, if no heal is
-    /// running, starts a 5.5 second heal that HeathManager finishes.
+    /// running, starts a 5.5 second heal that HealthManager finishes.
     /// </summary>
     public void HealthButton()
     {
@@ -437,7 +437,7 @@ public class PlayerController : MonoBehaviour
     /// so the bar runs from 1 at the start to 0 at the end. Any movement cancels the heal without
     /// using a kit. Finishing sets Health to 100 and uses one kit.
     /// </summary>
-    void HeathManager()
+    void HealthManager()
     {
         PanelHealth.SetActive(timerHealth > 0);
         if(isHealth)
@@ -482,7 +482,7 @@ public class PlayerController : MonoBehaviour
     public void SitButton()
     {
         // Crouch toggles only while nearly still, speed under 0.5.
-        if (maqX < 0.5f)
+        if (speedX < 0.5f)
             isSit = !isSit;
     }
 
@@ -658,25 +658,25 @@ public class PlayerController : MonoBehaviour
         switch (obj.name)
         {
             case "pistol ammo":
-                if (InvectoryLengh == 100)
+                if (InventoryLengh == 100)
                     return;
                 WeaponsCase[1].GetComponent<WeaponManager>().AmmoCount += 30;
                 SpawnUIAmmo(ammoSprite[0], "+30");
                 break;
             case "shotgun ammo":
-                if (InvectoryLengh == 100)
+                if (InventoryLengh == 100)
                     return;
                 WeaponsCase[2].GetComponent<WeaponManager>().AmmoCount += 15;
                 SpawnUIAmmo(ammoSprite[1], "+15");
                 break;
             case "AK47 ammo":
-                if (InvectoryLengh == 100)
+                if (InventoryLengh == 100)
                     return;
                 WeaponsCase[3].GetComponent<WeaponManager>().AmmoCount += 15;
                 SpawnUIAmmo(ammoSprite[2], "+15");
                 break;
             case "sniper ammo":
-                if (InvectoryLengh == 100)
+                if (InventoryLengh == 100)
                     return;
                 WeaponsCase[4].GetComponent<WeaponManager>().AmmoCount += 15;
                 SpawnUIAmmo(ammoSprite[3], "+15");

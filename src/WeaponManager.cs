@@ -35,8 +35,8 @@ public class WeaponManager : MonoBehaviour
 	public		bool		isShoot;
 	public		bool		isReload;
 	public		bool		isPlayerWeapon;
-	float		_isTimeShoot;
-	float		_isReloadTime;
+	float		_timeShoot;
+	float		_reloadTime;
 	GameObject	panelReload;
 
 	void Awake()
@@ -67,12 +67,12 @@ public class WeaponManager : MonoBehaviour
 	void UpdateManager()
 	{
 		// Timers only count while positive, so they stop at or just below zero.
-		if (_isTimeShoot > 0) {
-			_isTimeShoot -= Time.deltaTime;
+		if (_timeShoot > 0) {
+			_timeShoot -= Time.deltaTime;
 		}
 
-		if (_isReloadTime > 0) {
-			_isReloadTime -= Time.deltaTime;
+		if (_reloadTime > 0) {
+			_reloadTime -= Time.deltaTime;
 		}
 	}
 
@@ -81,7 +81,7 @@ public class WeaponManager : MonoBehaviour
 		if (WeaponType != 0) {
 			if (AmmoCaseCount > 0) {
 				if (isAvtomatic) {
-					if (!isShoot && _isTimeShoot <= 0)
+					if (!isShoot && _timeShoot <= 0)
 						switch (WeaponType) {
 						case 1:
 							if (!Velocity) {
@@ -90,7 +90,7 @@ public class WeaponManager : MonoBehaviour
 								anim.Play ("pistol Shoot run");
 							}
 							AmmoCaseCount = AmmoCaseCount - 1;
-						_isTimeShoot = ShootDelay;
+						_timeShoot = ShootDelay;
 							break;
 						case 2:
 							if (!Velocity) {
@@ -99,11 +99,11 @@ public class WeaponManager : MonoBehaviour
 								anim.Play ("avtomat Shoot run");
 							}
 							AmmoCaseCount = AmmoCaseCount - 1;
-						_isTimeShoot = ShootDelay;
+						_timeShoot = ShootDelay;
 							break;
 						}
 				} else {
-					if (!isShoot && _isTimeShoot <= 0)
+					if (!isShoot && _timeShoot <= 0)
 						switch (WeaponType) {
 						case 1:
 							if (!Velocity) {
@@ -112,7 +112,7 @@ public class WeaponManager : MonoBehaviour
 								anim.Play ("pistol Shoot run");
 							}
 							AmmoCaseCount = AmmoCaseCount - 1;
-						_isTimeShoot = ShootDelay;
+						_timeShoot = ShootDelay;
 							isShoot = true;
 							break;
 						case 2:
@@ -122,7 +122,7 @@ public class WeaponManager : MonoBehaviour
 								anim.Play ("avtomat Shoot run");
 							}
 							AmmoCaseCount = AmmoCaseCount - 1;
-						_isTimeShoot = ShootDelay;
+						_timeShoot = ShootDelay;
 							isShoot = true;
 							break;
 						}
@@ -144,21 +144,21 @@ public class WeaponManager : MonoBehaviour
 	public void ReloadWeapon()
 	{
 		// A reload starts only once the shot delay has passed and reserve ammunition remains.
-		if (_isTimeShoot <= 0) {
+		if (_timeShoot <= 0) {
 			if (AmmoCount > 0) {
-				ReloadWeaponCorountine (ReloadDelay);
+				StartReload (ReloadDelay);
 			}
 		}
 	}
 
-	void ReloadWeaponCorountine(float timeReload)
+	void StartReload(float timeReload)
 	{
 		// Calls made during a reload are ignored, so repeated empty-magazine shots don't restart
 		// the timer.
 		if (!isReload) {
 			anim.Play ("Reload");
 			isReload = true;
-			_isReloadTime = timeReload;
+			_reloadTime = timeReload;
 		}
 	}
 
@@ -168,12 +168,12 @@ public class WeaponManager : MonoBehaviour
 			if (isPlayerWeapon) {
 				panelReload = pController.transform.Find("Canvas").GetChild (1).gameObject;
 				panelReload.SetActive (true);
-				panelReload.transform.GetChild (0).GetChild (0).GetChild (0).GetComponent<Text> ().text = _isReloadTime.ToString ("0.0");
+				panelReload.transform.GetChild (0).GetChild (0).GetChild (0).GetComponent<Text> ().text = _reloadTime.ToString ("0.0");
 				// Fill is remaining time over ReloadDelay. For example, 0.5 s left of a 2 s reload
 				// gives 0.25.
-				panelReload.transform.GetChild (0).GetComponent<Image> ().fillAmount = ((1 / ReloadDelay) * _isReloadTime);
+				panelReload.transform.GetChild (0).GetComponent<Image> ().fillAmount = ((1 / ReloadDelay) * _reloadTime);
 			}
-			if (_isReloadTime <= 0) {
+			if (_reloadTime <= 0) {
 				// The reserve covers the missing rounds, so only those are taken. For example,
 				// magazine 3 of 10 with reserve 25 leaves reserve 18, with reserve 8 leaves 1.
 				if (AmmoCount >= MaxAmmoCase - AmmoCaseCount) {
@@ -203,7 +203,7 @@ public class WeaponManager : MonoBehaviour
 			panelReload = null;
 		}
 		isReload = false;
-		_isReloadTime = 0;
+		_reloadTime = 0;
 		switch (WeaponType) {
 		case 1:
 			anim.Play ("pistol");
