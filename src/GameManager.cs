@@ -421,12 +421,12 @@ public class GameManager : MonoBehaviour
 
                 //loot;
                 int rand = Random.Range(0, 101);
-                GameObject _temp = rand < 40 ? Loots[Random.Range(0, 6)] : rand >= 40 && rand < 90 ? Loots[Random.Range(6, 8)] : Loots[Random.Range(8, Loots.Length)];
+                GameObject _loot = rand < 40 ? Loots[Random.Range(0, 6)] : rand >= 40 && rand < 90 ? Loots[Random.Range(6, 8)] : Loots[Random.Range(8, Loots.Length)];
 
                 //Instantiate object
-                GameObject _instatiateLoot = Instantiate(_temp, parentObject.position, _temp.transform.rotation);
+                GameObject _instatiateLoot = Instantiate(_loot, parentObject.position, _loot.transform.rotation);
 
-                _instatiateLoot.name = _temp.name;
+                _instatiateLoot.name = _loot.name;
 
                 _instatiateLoot.transform.SetParent(parentObject);
             }

@@ -238,7 +238,7 @@ public class MissionManager : MonoBehaviour {
 	void CaseObjManager() {
 		if (ChestObj.activeSelf == true) {
 			ChestObj.transform.position = Vector2.MoveTowards (ChestObj.transform.position, Vector2.zero, Time.deltaTime * 10);
-			ChestObj.transform.localScale = Vector2.Lerp (ChestObj.transform.localScale, new Vector2 (1, 1), Time.deltaTime * 2.5f);
+			ChestObj.transform.localScale = Vector2.Lerp (ChestObj.transform.localScale, Vector2.one, Time.deltaTime * 2.5f);
 
 			if (Vector2.Distance (ChestObj.transform.position, Vector2.zero) == 0) {
 				ChestOpenPanel.SetActive (true);
